@@ -1,0 +1,46 @@
+using CtxLog;
+using TELSALIA.Logic.TaskWrapper.File;
+using Scan.DataTypes.Enums;
+using Scan.Properties;
+
+namespace Scan.ExtensionMethods
+{
+    public static class DwfBwCompressionTypeExtensions
+    {
+        public static string Text(this DwfBwCompressionType compression)
+        {
+            switch (compression)
+            {
+                case DwfBwCompressionType.Uncompressed:
+                    return Resources.Compression_Uncompressed;
+                case DwfBwCompressionType.Lzw:
+                    return Resources.Compression_Lzw;
+                case DwfBwCompressionType.Group3:
+                    return Resources.Compression_Group3;
+                case DwfBwCompressionType.Group4:
+                    return Resources.Compression_Group4;
+                default:
+                    Log.WriteLine(Log.Level.Error, $"Unknown compression: {compression}");
+                    return compression.ToString();
+            }
+        }
+
+        public static TiffCompressionType TaskValue(this DwfBwCompressionType compression)
+        {
+            switch (compression)
+            {
+                case DwfBwCompressionType.Uncompressed:
+                    return TiffCompressionType.Uncompressed;
+                case DwfBwCompressionType.Lzw:
+                    return TiffCompressionType.Lzw;
+                case DwfBwCompressionType.Group3:
+                    return TiffCompressionType.Group3;
+                case DwfBwCompressionType.Group4:
+                    return TiffCompressionType.Group4;
+                default:
+                    Log.WriteLine(Log.Level.Error, $"Unknown compression: {compression}");
+                    return TiffCompressionType.Uncompressed;
+            }
+        }
+    }
+}

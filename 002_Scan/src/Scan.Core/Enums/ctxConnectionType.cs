@@ -1,0 +1,11 @@
+namespace Scan.DataTypes.Enums;
+
+public enum ctxConnectionType
+{
+    CTX_CONNECTION_UNKNOWN,
+    CTX_CONNECTION_USB,
+    CTX_CONNECTION_SCSI,
+    CTX_CONNECTION_1394,
+    CTX_CONNECTION_ETHERNET,
+    CTX_CONNECTION_USBCY
+}

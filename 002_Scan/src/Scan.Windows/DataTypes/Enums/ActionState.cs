@@ -1,0 +1,15 @@
+namespace Scan.DataTypes.Enums
+{
+    public enum ActionState
+    {
+        Initializing,
+        Idle,
+        MovingTable,
+        Scanning,
+        Printing,
+        Saving,
+        Opening,
+        Emailing,
+        Oscilloscope
+    }
+}

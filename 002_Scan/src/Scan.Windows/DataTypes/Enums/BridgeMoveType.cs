@@ -1,0 +1,11 @@
+namespace Scan.DataTypes.Enums
+{
+    public enum BridgeMoveType
+    {
+        TowardsTop,
+        TowardsBottom,
+        TowardsPosition,
+        ToPosition,
+        Stop
+    }
+}

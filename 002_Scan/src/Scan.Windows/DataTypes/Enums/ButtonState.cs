@@ -1,0 +1,11 @@
+namespace Scan.DataTypes.Enums
+{
+    public enum ButtonState
+    {
+        Collapsed,
+        Disabled,
+        Secondary,
+        Primary,
+        Warning
+    }
+}

@@ -1,0 +1,9 @@
+namespace Scan.DataTypes.Enums
+{
+    public enum ColorSpace
+    {
+        sRGB,
+        Adobe,
+        Device
+    }
+}

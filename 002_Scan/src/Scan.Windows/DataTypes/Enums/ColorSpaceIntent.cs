@@ -1,0 +1,8 @@
+namespace Scan.DataTypes.Enums
+{
+    public enum ColorSpaceIntent
+    {
+        AdjustedWhitePoint,
+        AbsoluteWhitePoint
+    }
+}

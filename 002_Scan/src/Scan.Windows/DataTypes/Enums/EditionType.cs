@@ -1,0 +1,7 @@
+namespace Scan.DataTypes.Enums
+{
+    public enum EditionType
+    {
+        Full
+    }
+}

@@ -1,0 +1,9 @@
+namespace Scan.DataTypes.Enums
+{
+    public enum HistoryEventType
+    {
+        Undo,
+        Redo,
+        Index
+    }
+}

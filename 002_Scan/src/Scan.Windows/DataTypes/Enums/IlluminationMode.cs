@@ -1,0 +1,9 @@
+namespace Scan.DataTypes.Enums
+{
+    public enum IlluminationMode
+    {
+        A,
+        AX,
+        TABX = 3
+    }
+}

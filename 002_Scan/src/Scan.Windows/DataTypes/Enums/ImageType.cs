@@ -1,0 +1,13 @@
+namespace Scan.DataTypes.Enums
+{
+    public enum ImageType
+    {
+        Color,
+        ColorIndexed,
+        Grayscale,
+        BwAdaptive2006,
+        BwAdaptive2012,
+        BwErrorDiffused,
+        BwThreshold
+    }
+}

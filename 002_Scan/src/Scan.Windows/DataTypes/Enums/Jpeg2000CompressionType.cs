@@ -1,0 +1,9 @@
+namespace Scan.DataTypes.Enums
+{
+    public enum Jpeg2000CompressionType
+    {
+        Lossless,
+        FixedRatio,
+        FixedSize
+    }
+}

@@ -1,0 +1,10 @@
+namespace Scan.DataTypes.Enums
+{
+    public enum LampLeverPosition
+    {
+        UpUp,
+        DownUp,
+        UpDown,
+        DownDown
+    }
+}

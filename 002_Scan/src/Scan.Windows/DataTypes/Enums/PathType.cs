@@ -1,0 +1,8 @@
+namespace Scan.DataTypes.Enums
+{
+    public enum PathType
+    {
+        Predefined,
+        User
+    }
+}

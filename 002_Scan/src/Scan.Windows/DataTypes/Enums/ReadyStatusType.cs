@@ -1,0 +1,10 @@
+namespace Scan.DataTypes.Enums
+{
+    public enum ReadyStatusType
+    {
+        Ready,
+        ReloadNeeded,
+        Moving,
+        UserNeeded
+    }
+}

@@ -1,0 +1,9 @@
+namespace Scan.DataTypes.Enums
+{
+    public enum SettingPanelPositionType
+    {
+        Left,
+        Right,
+        Fill
+    }
+}

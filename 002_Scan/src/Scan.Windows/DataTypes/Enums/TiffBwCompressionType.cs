@@ -1,0 +1,11 @@
+namespace Scan.DataTypes.Enums
+{
+    public enum TiffBwCompressionType
+    {
+        Uncompressed,
+        Lzw,
+        PackedBits,
+        Group3,
+        Group4
+    }
+}

@@ -1,0 +1,13 @@
+namespace Scan.DataTypes.Enums
+{
+    public enum UnsavedChangesDialogType
+    {
+        CloseImage,
+        OpenFile,
+        Scan,
+        SendEmail,
+        Sleep,
+        Shutdown,
+        CloseProgram
+    }
+}

@@ -1,0 +1,9 @@
+namespace Scan.DataTypes.Enums
+{
+    public enum UpdateType
+    {
+        History,
+        Refresh,
+        Setting
+    }
+}

@@ -1,0 +1,10 @@
+namespace Scan.DataTypes.Enums
+{
+    public enum ViewerStateType
+    {
+        Empty,
+        Idle,
+        Importing,
+        Exporting
+    }
+}
