@@ -30,7 +30,7 @@ namespace Scan.Settings
                 switch (OEM)
                 {
                     case 10: return VelnoTia.VelnoTiaModule.SmartWorksIvo;
-                    default: return VelnoTia.VelnoTiaModule.SelrilioTorriro;
+                    default: return VelnoTia.VelnoTiaModule.NextimageTorriro;
                 }
             }
         }

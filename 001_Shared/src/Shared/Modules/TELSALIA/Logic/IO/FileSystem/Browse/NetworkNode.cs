@@ -5,6 +5,7 @@ using CtxLog;
 
 using TELSALIA.Logic.IO.PInvoke.Mpr;
 using TELSALIA.Logic.IO.PInvoke.Netapi32;
+using NativeMethods = TELSALIA.Logic.IO.PInvoke.Netapi32.NativeMethods;
 
 namespace TELSALIA.Logic.IO.FileSystem.Browse
 {

@@ -1,0 +1,4 @@
+namespace TELSALIA.Logic.OS
+{
+	public enum OEMType { Contex, Lorbevik }
+}

@@ -1,0 +1,6 @@
+namespace TELSALIA.Logic.OS.Utilities
+{
+	public static class Runtime
+	{
+	}
+}

@@ -1,0 +1,18 @@
+// Stand-in for the maker's GalretiaLog logging assembly, which can't be had: hands each line on
+// to the CtxLog replacement, so both write to the same log file.
+namespace GalretiaLog
+{
+    public static class Log
+    {
+        public enum Level { Err, Warn, Info, Debug }
+
+        public static void WriteLine(Level level, string text) =>
+            CtxLog.Log.WriteLine(level switch
+            {
+                Level.Err => CtxLog.Log.Level.Error,
+                Level.Warn => CtxLog.Log.Level.Warning,
+                Level.Info => CtxLog.Log.Level.Info,
+                _ => CtxLog.Log.Level.Debug,
+            }, text);
+    }
+}
