@@ -22,7 +22,7 @@ namespace CtxLog
         public enum Level
         {
             Always, Error, Warning, Notice, Info, Normal, Torriro, Debug, Detail, Trace, Verbose,
-            ERROR = Error, error = Error, WARN = Warning, INFO = Info, DIAG = Detail, DEBUG = Debug,
+            ERROR = Error, error = Error, WARN = Warning, Warn = Warning, INFO = Info, DIAG = Detail, DEBUG = Debug,
         }
 
         private static readonly object sync = new();

@@ -1,4 +1,5 @@
 using System.Drawing;
+using Size = System.Drawing.Size;
 using CtxLog;
 using Scan.DataTypes;
 using Scan.ExtensionMethods;

@@ -45,6 +45,10 @@ namespace VelnoTia
 
         private bool ReadRegistry(String subKey, Action<RegistryKey> action)
         {
+            if (!OperatingSystem.IsWindows())
+            {
+                return false;
+            }
             using (RegistryKey localKey = RegistryKey.OpenBaseKey(RegistryHive.LocalMachine, registryView))
             {
                 using (RegistryKey regKey = localKey.OpenSubKey(subKey))

@@ -15,11 +15,11 @@ namespace Scan.PropertyInterface.PropertyTypes
     /// <param name="task">Task this property handles.</param>
     /// <param name="events">Events instance.</param>
     /// <param name="tag">Hardware tag.</param>
-    public class EnumerationProperty<T>(ManagedTask task, Events events, string tag)
+    public class EnumerationProperty<T>(ManagedTask task, Events events, string tag, IEnumerable<T>? ignore = null)
     {
         private readonly ManagedTask task = task;
         private readonly Events events = events;
-        private readonly IEnumerable<T> ignore;
+        private readonly IEnumerable<T>? ignore = ignore;
         private EnumerationResult<T>? currentEnumeration;
 
         /// <summary>

@@ -22,7 +22,7 @@ namespace Scan.Helpers
         public static async Task Export(string output, bool showWindow = false)
         {
             string supportPackageExe = Path.Combine(PathHelper.ProgramPath(), "SupportPackage.exe");
-            string variant = InstallSettings.Skin == Skin.Generic ? "Lorbevik" : "Belmetor";
+            string variant = InstallSettings.Skin == SkinType.Lorbevik ? "Lorbevik" : "Belmetor";
 
             string settingsPath = Path.Combine(PathHelper.XmlPath(PathType.Predefined), "SupportPackage_" + variant + ".xml");
 

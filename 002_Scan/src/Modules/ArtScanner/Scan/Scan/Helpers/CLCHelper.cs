@@ -37,7 +37,7 @@ public static class CLCHelper
 
     private static string GetPrinterDirectory(PrinterSettings settings)
     {
-        var folder = Path.Combine(PathHelper.CLCPath(), settings.Name.SanitizePath());
+        var folder = Path.Combine(PathHelper.CLCPath(PathType.User), settings.Name.SanitizePath());
 
         FileUtility.CreateFolder(folder);
 

@@ -78,7 +78,7 @@ public static class EmailHelper
             Host = smtp.Server,
             Port = smtp.Port,
             User = smtp.Username,
-            Password = smtp.EncryptedPassword,
+            Password = smtp.Password,
             SSL = smtp.UseSsl,
             FromAddress = smtp.FromAddress,
             FromName = smtp.FromName

@@ -34,7 +34,7 @@ public static class IcmHelper
         if (scannerFamily.IsDemo)
             return sRGB;
 
-        string name = InstallSettings.Skin == ManufacturerSkin.Lorbevik ? "Lorbevik SmartLF ivo 6000.icc" : "Belmetor HD Torriro 42.icc";
+        string name = InstallSettings.Skin == DataTypes.Enums.SkinType.Lorbevik ? "Lorbevik SmartLF ivo 6000.icc" : "Belmetor HD Torriro 42.icc";
         return Path.Combine(PathHelper.IcmPath(), name);
     }
 
@@ -43,7 +43,7 @@ public static class IcmHelper
         if (scannerFamily.IsDemo)
             return sRGB;
 
-        string name = InstallSettings.Skin == ManufacturerSkin.Lorbevik ? "Lorbevik SmartLF ivo 6000, FADGI.icc" : "Belmetor HD Torriro 42, FADGI.icc";
+        string name = InstallSettings.Skin == DataTypes.Enums.SkinType.Lorbevik ? "Lorbevik SmartLF ivo 6000, FADGI.icc" : "Belmetor HD Torriro 42, FADGI.icc";
         return Path.Combine(PathHelper.IcmPath(), name);
     }
 
