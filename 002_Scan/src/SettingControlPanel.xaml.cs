@@ -11,6 +11,7 @@ public partial class SettingControlPanel
 {
     public event EventHandler<RoutedPropertyChangedEventArgs<double>> ValueChanged;
     public event EventHandler<RoutedEventArgs> AutoChanged;
+    public event EventHandler<RoutedEventArgs> ResetClick;
 
     public double Default { get; private set; }
     public bool DefaultAuto { get; private set; }
@@ -77,6 +78,7 @@ public partial class SettingControlPanel
         }
 
         this.SettingSlider.Value = this.Default;
+        this.ResetClick?.Invoke(this, e);
     }
 
     private void SettingSlider_ValueChanged(object sender, RoutedPropertyChangedEventArgs<double> e)

@@ -3,7 +3,7 @@
 // LogFileSettings names (or to the temporary folder when none is named).
 using System.Runtime.CompilerServices;
 
-namespace CtxLog.Core
+namespace CtxLog
 {
     public static class LogFileSettings
     {
@@ -11,21 +11,15 @@ namespace CtxLog.Core
 
         public static long MaxFileSize { get; set; } = 5L * 1024 * 1024;
     }
-}
-
-namespace CtxLog
-{
-    using CtxLog.Core;
 
     public static class Log
     {
         public enum Level
         {
             Always, Error, Warning, Notice, Info, Normal, Torriro, Debug, Detail, Trace, Verbose,
-            ERROR = Error, error = Error, WARN = Warning, Warn = Warning, INFO = Info, DIAG = Detail, DEBUG = Debug,
+            ERROR = Error, error = Error, WARN = Warning, Warn = Warning, INFO = Info, DIAG = Detail, DETAIL = Detail, DEBUG = Debug,
+            _0_3_Log = Info,
         }
-
-        private static readonly object sync = new();
 
         public static Level TraceLevel { get; set; } = Level.Normal;
 
@@ -52,9 +46,19 @@ namespace CtxLog
         public static string FormatCallerInfo(string memberName, string sourceFilePath, int sourceLineNumber) =>
             $"{memberName} ({Path.GetFileName(sourceFilePath)}:{sourceLineNumber})";
 
-        private static void Write(Level level, string memberName, string text)
+        private static void Write(Level level, string memberName, string text) =>
+            Core.LogFile.Append($"{DateTime.Now:yyyy-MM-dd HH:mm:ss.fff} [{level}] {memberName}: {text}{Environment.NewLine}");
+    }
+}
+
+namespace CtxLog.Core
+{
+    internal static class LogFile
+    {
+        private static readonly object sync = new();
+
+        public static void Append(string line)
         {
-            var line = $"{DateTime.Now:yyyy-MM-dd HH:mm:ss.fff} [{level}] {memberName}: {text}{Environment.NewLine}";
             lock (sync)
             {
                 try

@@ -13,7 +13,7 @@ public static class NullableExtensions
     /// <param name="val">Nullable value</param>
     /// <param name="def">Default value</param>
     /// <returns><paramref name="val"/> or <paramref name="def"/> if <paramref name="val"/> is <see langword="null"/></returns>
-    public static T Default<T>(this T? val, T def) where T : struct
+    public static T Default<T>(this T? val, T def = default) where T : struct
     {
         return val ?? def;
     }

@@ -1,12 +1,14 @@
 using TELSALIA.Logic.TaskWrapper.File;
 using Scan.DataTypes;
 using Scan.DataTypes.Enums;
+using FileFormatType = Scan.DataTypes.Enums.FileFormatType;
 using Scan.Helpers;
 using Scan.Settings;
 using CtxErrors = Ctx.Errors.CtxResult;
-using CtxLog = CtxLog.Log;
 
 namespace Scan.ExtensionMethods;
+
+using CtxLog = CtxLog.Log;
 
 /// <summary>
 /// Class providing extension methods for <see cref="OutputFileSettings"/>

@@ -1,9 +1,10 @@
 using TELSALIA.Logic.IO.FileSystem;
 using TELSALIA.Logic.OS;
 using Scan.Properties;
-using CtxLog = CtxLog.Log;
 
 namespace Scan.ExtensionMethods;
+
+using CtxLog = CtxLog.Log;
 
 /// <summary>
 /// Class providing extension methods for <see cref="PathTagType"/>
@@ -22,7 +23,7 @@ public static class PathTagTypeExtensions
         {
             case PathTagType.Date:             return Resources.PathTagType_Date;
             case PathTagType.Time:             return Resources.PathTagType_Time;
-            case PathTagType.YearNoCentury:    return Resources.PathTagType_YearNoCentury;
+            case PathTagType.YearWithoutCentury:    return Resources.PathTagType_YearNoCentury;
             case PathTagType.Year:             return Resources.PathTagType_Year;
             case PathTagType.MonthNumeric:     return Resources.PathTagType_MonthNumeric;
             case PathTagType.MonthAbbreviated: return Resources.PathTagType_MonthAbbreviated;

@@ -1,9 +1,10 @@
 using TELSALIA.Logic.IO.FileSystem;
 using TELSALIA.Logic.OS;
 using Scan.Properties;
-using CtxLog = CtxLog.Log;
 
 namespace Scan.ExtensionMethods;
+
+using CtxLog = CtxLog.Log;
 
 /// <summary>
 /// Provides extension methods for the <see cref="PathTagsError"/> enum.

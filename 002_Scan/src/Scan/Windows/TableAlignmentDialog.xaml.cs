@@ -90,7 +90,7 @@ namespace Scan.Windows
                 return;
             }
 
-            var skinPostFix = Scan.Settings.InstallSettings.Skin == Scan.Settings.InstallSettings.SkinType.Clt
+            var skinPostFix = Scan.Settings.InstallSettings.Skin == Scan.DataTypes.Enums.SkinType.Lorbevik
                 ? "_clt.png"
                 : "_ctx.png";
 
@@ -224,7 +224,7 @@ namespace Scan.Windows
             else
             {
                 var lampLeverPosition = await this.state.Scanner.GetLampLeverPosition().ConfigureAwait(true);
-                if (lampLeverPosition != LampLeverPosition.OBit)
+                if (lampLeverPosition != LampLeverPosition.UpUp)
                 {
                     return;
                 }

@@ -444,7 +444,7 @@ namespace Scan.Windows
         case SourceMethod.BidirSource:
           {
             string bidirSource = sources.Hardcoded[ selectedIndex ];
-            var autoSelect = selectedIndex == 0 ? MediaSelectionMethod.Auto : MediaSelectionMethod.Source;
+            var autoSelect = selectedIndex == 0 ? MediaSelectionMethod.None : MediaSelectionMethod.Source;
 
             state.Settings.Printer.MediaSelection = autoSelect;
             state.Settings.Printer.PaperSource = bidirSource;

@@ -6,6 +6,7 @@ namespace Scan.DataTypes.Enums
         Disabled,
         Secondary,
         Primary,
-        Warning
+        Warning,
+        Enabled
     }
 }

@@ -2,6 +2,7 @@ namespace Scan.DataTypes.Enums
 {
     public enum EditionType
     {
-        Full
+        Full,
+        Torriro
     }
 }

@@ -17,6 +17,10 @@ namespace Scan.DataTypes.Enums
         ReadyLoaded = 0x30,
         ReadyPaperMoved = 0x31,
         ReadyAtEnd = 0x32,
+        MovingToScan = 0x40,
+        MovingToLeft = 0x41,
+        MovingToRight = 0x42,
+        MovingUnknown = 0x43,
         CommunicationError = 0xFF
     }
 }

@@ -164,7 +164,7 @@ public class MoveTableHelper : IDisposable
             {
                 var status = await scanner.GetOriginalStatus(true);
 
-                var readyAllowMoved = scanner.IsManualLoadSupported ? IsReadyOptions.AllowDocumentOnScanningSurface : IsReadyOptions.Ready;
+                var readyAllowMoved = scanner.IsManualLoadSupported ? IsReadyOptions.AllowMoved : IsReadyOptions.None;
 
                 if (status.IsReady(readyAllowMoved))
                     return true;

@@ -143,7 +143,7 @@ namespace Scan.Settings
                 && FileFormat == other.FileFormat;
         }
 
-        public bool SaveAs16BitEquals(OutputFileSettings other, bool has16BitInput, bool checkValidFileFormat)
+        public bool SaveAs16BitEquals(OutputFileSettings other, bool has16BitInput, bool checkValidFileFormat = true)
         {
             if (has16BitInput == false)
             {

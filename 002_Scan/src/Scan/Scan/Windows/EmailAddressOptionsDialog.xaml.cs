@@ -93,7 +93,7 @@ public partial class EmailAddressOptionsDialog
         } else if(storedAddresses.Any(x => x.Equals(current, StringComparison.OrdinalIgnoreCase))) {
             AddressTextBox.Foreground = warningBrush;
             WarningTextBlock.Foreground = warningBrush;
-            WarningTextBlock.Text = Resources.EmailAddressOptionsDialog_AddressAlreadyExists;
+            WarningTextBlock.Text = Properties.Resources.EmailAddressOptionsDialog_AddressAlreadyExists;
             SaveButton.IsEnabled = false;
         } else if(!AddressTextBox.Text.IsEmail()) {
             AddressTextBox.Foreground = addressTextBoxForegroundBrush;
@@ -153,7 +153,7 @@ public partial class EmailAddressOptionsDialog
     }
 
     private void ImportButton_Click(object sender, RoutedEventArgs e) {
-        var filename = FileDialogHelper.ShowLoadXmlFile(this, Resources.EmailAddressOptionsDialog_ExportFilename);
+        var filename = FileDialogHelper.ShowLoadXmlFile(this, Properties.Resources.EmailAddressOptionsDialog_ExportFilename);
         // The user cancelled.
         if(filename == null) {
             return;
@@ -171,7 +171,7 @@ public partial class EmailAddressOptionsDialog
     }
 
     private void ExportButton_Click(object sender, RoutedEventArgs e) {
-        var filename = FileDialogHelper.ShowSaveXmlFile(this, Resources.EmailAddressOptionsDialog_ExportFilename);
+        var filename = FileDialogHelper.ShowSaveXmlFile(this, Properties.Resources.EmailAddressOptionsDialog_ExportFilename);
         // The user cancelled.
         if(filename == null) {
             return;

@@ -79,8 +79,8 @@ public partial class EmailSettingsDialog
     private void UpdateAddress() {
         storedAddresses = StoredEmailAddressesHelper.Deserialize();
         var addressEntries = new List<ValueTextEntry<int>> {
-            new() { Value = (int)SpecialAddressEntry.Options, Text = Resources.EmailSettingsDialog_OptionsEntry },
-            new() { Value = (int)SpecialAddressEntry.FromAD, Text = Resources.EmailSettingsDialog_SearchADEntry }
+            new() { Value = (int)SpecialAddressEntry.Options, Text = Properties.Resources.EmailSettingsDialog_OptionsEntry },
+            new() { Value = (int)SpecialAddressEntry.FromAD, Text = Properties.Resources.EmailSettingsDialog_SearchADEntry }
         };
         if(storedAddresses.Count > 0) {
             addressEntries.Add(null!);

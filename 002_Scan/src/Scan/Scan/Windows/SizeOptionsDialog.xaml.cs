@@ -101,7 +101,7 @@ public partial class SizeOptionsDialog
         {
             SizeNameTextBox.Foreground = warningBrush;
             WarningTextBlock.Foreground = warningBrush;
-            WarningTextBlock.Text = Resources.SizeOptionsDialog_PredefinedSizeExists;
+            WarningTextBlock.Text = Properties.Resources.SizeOptionsDialog_PredefinedSizeExists;
             SaveButton.Visibility = Visibility.Visible;
             SaveButton.IsEnabled = false;
             OverwriteButton.Visibility = Visibility.Collapsed;
@@ -111,7 +111,7 @@ public partial class SizeOptionsDialog
         {
             SizeNameTextBox.Foreground = warningBrush;
             WarningTextBlock.Foreground = warningTextBlockForegroundBrush;
-            WarningTextBlock.Text = Resources.SizeOptionsDialog_CustomSizeExists;
+            WarningTextBlock.Text = Properties.Resources.SizeOptionsDialog_CustomSizeExists;
             SaveButton.Visibility = Visibility.Collapsed;
             SaveButton.IsEnabled = false;
             OverwriteButton.Visibility = Visibility.Visible;
@@ -191,7 +191,7 @@ public partial class SizeOptionsDialog
 
     private void ImportButton_Click(object sender, RoutedEventArgs e)
     {
-        string? fileName = FileDialogHelper.ShowLoadXmlFile(this, Resources.SizeOptionsDialog_ExportFilename);
+        string? fileName = FileDialogHelper.ShowLoadXmlFile(this, Properties.Resources.SizeOptionsDialog_ExportFilename);
         if (fileName is null) return;
         PaperSeries series = PaperSeries.Deserialize(fileName);
         foreach (PaperSize size in series.Sizes)
@@ -205,7 +205,7 @@ public partial class SizeOptionsDialog
     {
         List<string> exports = SizeListBox.SelectedItems.Cast<string>().ToList();
         if (exports.Count == 0) return;
-        string? fileName = FileDialogHelper.ShowSaveXmlFile(this, Resources.SizeOptionsDialog_ExportFilename);
+        string? fileName = FileDialogHelper.ShowSaveXmlFile(this, Properties.Resources.SizeOptionsDialog_ExportFilename);
         if (fileName is null) return;
         List<PaperSize> sizes = exports.Select(x => SizeListBox.Items.IndexOf(x)).Select(x => customSizes[x]).ToList();
         PaperSeries series = new() { Sizes = sizes };

@@ -10,7 +10,7 @@ using System.IO;
 using System.Threading;
 using System.Windows;
 using System.Windows.Controls;
-using static Scan.PInvoke.CalibrateLoader;
+using Scan.PInvoke.CalibrateLoader;
 
 namespace Scan.Windows;
 
@@ -183,7 +183,7 @@ public partial class SupportPackageDialog : IDisposable
         {
             if (moveTableCancellationTokenSource.Token.IsCancellationRequested)
             {
-                await state.Scanner.MoveTable(TableMoveType.ToNeutral).ConfigureAwait(true);
+                await state.Scanner.MoveTable(state.Settings.System.NeutralTablePosition.ToTableMoveType()).ConfigureAwait(true);
             }
         }
     }
@@ -219,7 +219,7 @@ public partial class SupportPackageDialog : IDisposable
         dialogState = DialogState.CreatingPackage;
         Update();
         var outputPath = PathHelper.TemporarySupportFiles();
-        _ = FileUtility.CleanFolder(outputPath);
+        FileUtility.CleanFolder(outputPath);
 
         if (state.Scanner.IsDemoScanner)
         {

@@ -53,10 +53,10 @@ public partial class TopPanel : IUpdatingPanel
     {
         CloseEntries.SetRange(
         [
-            new ValueTextEntry<int> { Value = (int)SpecialCloseEntry.Minimize, Text = Resources.TopPanel_MinimizeEntry },
-            new ValueTextEntry<int> { Value = (int)SpecialCloseEntry.Close, Text = Resources.Button_Exit },
-            new ValueTextEntry<int> { Value = (int)SpecialCloseEntry.Sleep, Text = Resources.Button_Sleep },
-            new ValueTextEntry<int> { Value = (int)SpecialCloseEntry.ShutDown, Text = Resources.Button_ShutDown }
+            new ValueTextEntry<int> { Value = (int)SpecialCloseEntry.Minimize, Text = Properties.Resources.TopPanel_MinimizeEntry },
+            new ValueTextEntry<int> { Value = (int)SpecialCloseEntry.Close, Text = Properties.Resources.Button_Exit },
+            new ValueTextEntry<int> { Value = (int)SpecialCloseEntry.Sleep, Text = Properties.Resources.Button_Sleep },
+            new ValueTextEntry<int> { Value = (int)SpecialCloseEntry.ShutDown, Text = Properties.Resources.Button_ShutDown }
         ]);
     }
 

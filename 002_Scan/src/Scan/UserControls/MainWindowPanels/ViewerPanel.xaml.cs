@@ -24,7 +24,7 @@ public partial class ViewerPanel : IUpdatingPanel
         if (this.InDesignMode())
             return;
 
-        string iconName = InstallSettings.Skin == SkinType.Contex ? "Logo_Contex.png" : "Logo_Lorbevik.png";
+        string iconName = InstallSettings.Skin == SkinType.Belmetor ? "Logo_Contex.png" : "Logo_Lorbevik.png";
         string logoUri = $"pack://application:,,,/Resources/{iconName}";
         LogoImage.Source = new System.Windows.Media.Imaging.BitmapImage(new Uri(logoUri, UriKind.Absolute));
     }

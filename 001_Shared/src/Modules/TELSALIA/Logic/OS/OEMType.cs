@@ -1,4 +1,4 @@
 namespace TELSALIA.Logic.OS
 {
-	public enum OEMType { Contex, Lorbevik }
+	public enum OEMType { Contex = 0, Lorbevik = 10 }
 }

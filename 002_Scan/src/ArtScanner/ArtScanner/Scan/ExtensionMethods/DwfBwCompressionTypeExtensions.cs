@@ -1,6 +1,7 @@
 using CtxLog;
 using TELSALIA.Logic.TaskWrapper.File;
 using Scan.DataTypes.Enums;
+using TiffCompressionType = TELSALIA.Logic.TaskWrapper.File.TiffCompressionType;
 using Scan.Properties;
 
 namespace Scan.ExtensionMethods

@@ -428,7 +428,7 @@ namespace Scan
             emailCancelTokenSource.TryReset();
             await DoTransfer(ActionState.Emailing, ViewerStateType.Exporting, async () =>
             {
-                PipHelper.SendScanData(state.Settings, TaskEngine.TransferSourceType.Email, "Email");
+                PipHelper.SendScanData(state.Settings, TELSALIA.Logic.TaskWrapper.TaskEngine.TransferSourceType.Email, "Email");
                 return await EmailHelper.Send(state.Settings.SMTP, state.Settings.Temporary, emailCancelTokenSource.Token).ConfigureAwait(true);
             }).ConfigureAwait(true);
         }
@@ -563,7 +563,7 @@ namespace Scan
             var deleteFile = state.Settings.Temporary.CurrentFile.Path;
             await DoCloseScan().ConfigureAwait(true);
 
-            FileSystem.FileUtility.RecycleFile(deleteFile);
+            TELSALIA.Logic.IO.FileSystem.FileUtility.RecycleFile(deleteFile);
         }
 
         private async void Events_ShutDownPressed(object? sender, EventArgs e)

@@ -142,7 +142,7 @@ namespace Scan.UserControls.SettingPanels
 
             var tablePosition = State.Settings.System.NeutralTablePosition;
 
-            if (tablePosition == NeutralTablePosition.LeftLoadingSide)
+            if (tablePosition == NeutralTablePosition.Left)
             {
                 LeftLoadingSideButton.IsChecked = true;
             }
@@ -302,12 +302,12 @@ namespace Scan.UserControls.SettingPanels
 
                 var clearanceString = unit.FormatSize1D(clearance);
 
-                ScanModuleFooterLabel.Content = Resources.PositionPanel_ClearanceText + ": " + clearanceString;
+                ScanModuleFooterLabel.Content = Properties.Resources.PositionPanel_ClearanceText + ": " + clearanceString;
             }
             else
             {
                 // print not a number
-                ScanModuleFooterLabel.Content = Resources.PositionPanel_ClearanceText + ": ???";
+                ScanModuleFooterLabel.Content = Properties.Resources.PositionPanel_ClearanceText + ": ???";
             }
         }
 
@@ -687,7 +687,7 @@ namespace Scan.UserControls.SettingPanels
                 return;
             }
 
-            var value = (LeftLoadingSideButton.IsChecked.GetValueOrDefault(false)) ? NeutralTablePosition.LeftLoadingSide : NeutralTablePosition.RightLoadingSide;
+            var value = (LeftLoadingSideButton.IsChecked.GetValueOrDefault(false)) ? NeutralTablePosition.Left : NeutralTablePosition.Right;
 
             if (State.Settings.System.NeutralTablePosition != value)
             {

@@ -332,7 +332,7 @@ namespace Scan.UserControls.SettingPanels
 			var fileSettings = State.Settings.Current.Task.OutputFile;
 			UpdatePathSettings();
 
-			var initialState = folder ? InsertFieldDialog.DialogState.WORKING_FOLDER_FIELD : InsertFieldDialog.DialogState.OUTPUT_FILE_FIELD;
+			var initialState = folder ? InsertFieldDialog.DialogState.Folder : InsertFieldDialog.DialogState.Filename;
 			var result = InsertFieldDialog.Show(Application.Current.MainWindow, initialState, State.Settings.Current.Task.OutputFile, State.Settings.Preset.Task.OutputFile);
 			if (result != null)
 			{

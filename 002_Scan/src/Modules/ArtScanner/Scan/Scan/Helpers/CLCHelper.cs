@@ -6,6 +6,7 @@ using TELSALIA.Logic.TaskWrapper.Scanner;
 using TELSALIA.Logic.TaskWrapper.TaskEngine;
 using Scan.DataTypes;
 using Scan.DataTypes.Enums;
+using FileFormatType = TELSALIA.Logic.TaskWrapper.File.FileFormatType;
 using Scan.ExtensionMethods;
 using Scan.Properties;
 using Scan.Settings;

@@ -58,7 +58,7 @@ public static class FileDialogHelper
 
     public static SaveFileDialogResult? Save(Window owner, OutputFileSettings settings)
     {
-        return ShowFileDialog(owner, () =>
+        return ShowFileDialog<SaveFileDialogResult?>(owner, () =>
         {
             using var _ = SubDialogManager.CreateFileDialogManager(owner);
 

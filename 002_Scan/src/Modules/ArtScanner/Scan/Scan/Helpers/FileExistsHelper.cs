@@ -22,7 +22,7 @@ public static class FileExistsHelper
     /// </summary>
     /// <param name="currentPath">The currently image path, used for no renaming to occur when saving the same image again.</param>
     /// <param name="firstSave">If <see langword="true"/> no file existence resolution will occur, regardless of the settings.</param>
-    public static Tuple<string, CtxResult> DetermineName(OutputFileSettings settings, string currentPath, bool firstSave)
+    public static Tuple<string, CtxResult> DetermineName(OutputFileSettings settings, string currentPath = "", bool firstSave = false)
     {
         string path = Path.Combine(settings.Folder, settings.Filename + settings.FileFormat.Extension());
 

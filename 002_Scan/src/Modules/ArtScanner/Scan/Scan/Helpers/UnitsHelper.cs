@@ -7,7 +7,7 @@ public static class UnitsHelper
     /// <summary>
     /// Convert pixel to units (mm, inch or cm)
     /// </summary>
-    public static float ToUnits(float input, UnitType units)
+    public static float ToUnits(this float input, UnitType units)
     {
         switch(units)
         {
@@ -63,7 +63,7 @@ public static class UnitsHelper
     /// <summary>
     /// Convert from one units type to another
     /// </summary>
-    public static float ChangeUnits(float input, UnitType fromUnits, UnitType toUnits)
+    public static float ChangeUnits(this float input, UnitType fromUnits, UnitType toUnits)
     {
         return ToUnits(FromUnits(input, fromUnits), toUnits);
     }

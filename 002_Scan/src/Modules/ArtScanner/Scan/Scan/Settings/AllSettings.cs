@@ -26,7 +26,7 @@ namespace Scan.Settings
 
         public void UpdateExported() => ExportedCurrent = Current.Clone();
 
-        public bool HasUnexportedSettings(bool has16BitInput, bool ignoreOutputFile)
+        public bool HasUnexportedSettings(bool has16BitInput, bool ignoreOutputFile = false)
         {
             return !Current.PostScanSettingsEquals(ExportedCurrent, has16BitInput, ignoreOutputFile);
         }

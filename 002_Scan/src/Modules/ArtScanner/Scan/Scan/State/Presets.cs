@@ -122,7 +122,7 @@ namespace Scan.State
             var preset = TaskSettings.Deserialize(destinationPath);
 
             preset.Preset = destinationName;
-            _ = preset.Serialize(destinationPath);
+            preset.Serialize(destinationName);
 
             ClearUserPresets();
         }

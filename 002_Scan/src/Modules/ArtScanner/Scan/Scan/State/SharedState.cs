@@ -18,7 +18,7 @@ using static Scan.Helpers.ScannerPollingHelper;
 using static Scan.Helpers.ShutdownHelper;
 using static Scan.Helpers.SerializationHelper;
 using static TELSALIA.Logic.OS.Utilities.Runtime;
-using static TELSALIA.Logic.TaskWrapper.TaskEngine;
+using TELSALIA.Logic.TaskWrapper.TaskEngine;
 
 namespace Scan.State
 {

@@ -30,7 +30,7 @@ namespace Scan.State
             this.events.HistoryEvent += this.OnHistoryEvent;
         }
 
-        public void SendSettingsUpdated(UpdateType updateType, string id)
+        public void SendSettingsUpdated(UpdateType updateType, string id = "")
         {
             if (updateType == Setting)
             {

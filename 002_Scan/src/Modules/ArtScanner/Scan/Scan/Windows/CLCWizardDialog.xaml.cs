@@ -60,7 +60,7 @@ namespace Scan.Windows {
       if (this.InDesignMode()) {
         return;
       }
-      var file = InstallSettings.Skin == SkinType.Contex ? "Placing-printed-color-sheet.png" : "Placing-printed-color-sheet.png";
+      var file = InstallSettings.Skin == SkinType.Belmetor ? "Placing-printed-color-sheet.png" : "Placing-printed-color-sheet.png";
       var uriString = "pack://application:,,,/Resources/" + file;
       this.SheetPositionImage.Source = new BitmapImage(new Uri(uriString, UriKind.Absolute));
     }

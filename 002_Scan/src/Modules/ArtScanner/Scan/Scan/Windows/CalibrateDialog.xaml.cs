@@ -260,7 +260,7 @@ namespace Scan.Windows {
 
             setup.caller = IntPtr.Zero;
 
-            setup.mode = MechanicalCalibrationRadioButton.IsChecked ?? false ? ApiMode.ArtCalBridgeOnly : ApiMode.ArtCalAllInOne;
+            setup.mode = MechanicalCalibrationRadioButton.IsChecked ?? false ? ApiMode.MechanicalCalibration : ApiMode.FullCalibration;
 
             setup.lightCycleMode = mode.ToTask();
             setup.reserveScanner = true;
@@ -284,10 +284,10 @@ namespace Scan.Windows {
                     return await EmulateMoveTable(moveTableCancellationTokenSource.Token).ConfigureAwait(true);
                 }
 
-                return await scanner.MoveTable(toPosition, cancelToken: moveTableCancellationTokenSource.Token).ConfigureAwait(true);
+                return await scanner.MoveTable(toPosition, cancellationToken: moveTableCancellationTokenSource.Token).ConfigureAwait(true);
             } finally {
                 if (moveTableCancellationTokenSource.Token.IsCancellationRequested) {
-                    await state.Scanner.MoveTable(TableMoveType.ToOperatorMiddle, 0).ConfigureAwait(true);
+                    await state.Scanner.MoveTable(TableMoveType.ToMiddle, 0).ConfigureAwait(true);
                 }
             }
         }

@@ -84,7 +84,7 @@ namespace Scan.Windows
         private void UpdateLanguage()
         {
             var languages = Enum.GetValues<LanguageType>()
-                .Where(x => x is not LanguageType.Invariant)
+                .Where(x => x is not LanguageType.None)
                 .Select(x => new ValueTextEntry<int>
                 {
                     Value = (int)x,

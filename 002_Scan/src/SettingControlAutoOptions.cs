@@ -1,0 +1,7 @@
+namespace Scan.DataTypes;
+
+public struct SettingControlAutoOptions
+{
+    public bool Value { get; set; }
+    public bool Default { get; set; }
+}
