@@ -1,5 +1,5 @@
 using System.IO;
-using System.Windows.Media;
+using Color = System.Drawing.Color;
 using CtxLog;
 using TELSALIA.Logic.IO.FileSystem;
 using TELSALIA.Logic.TaskWrapper.Filter;
@@ -462,7 +462,7 @@ public class TransferHandler
         {
             Log.WriteLine(Log.Level.Info, buffer.Text());
             state.Settings.Temporary.Palette = buffer
-                .Select(x => Color.FromRgb(x.rgbRed, x.rgbGreen, x.rgbBlue))
+                .Select(x => Color.FromArgb(x.rgbRed, x.rgbGreen, x.rgbBlue))
                 .ToList();
         }
 

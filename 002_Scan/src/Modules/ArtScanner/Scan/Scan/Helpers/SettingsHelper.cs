@@ -2,7 +2,7 @@ using Scan.DataTypes.Enums;
 using Scan.ExtensionMethods;
 using System;
 using System.Collections.Generic;
-using System.Windows.Media;
+using Color = System.Drawing.Color;
 
 #nullable enable
 namespace Scan.Helpers

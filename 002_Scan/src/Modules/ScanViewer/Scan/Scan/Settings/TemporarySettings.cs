@@ -2,7 +2,7 @@ using Scan.DataTypes;
 using Scan.Helpers;
 using System.Collections.Generic;
 using System.Linq;
-using System.Windows.Media;
+using Color = System.Drawing.Color;
 
 namespace Scan.Settings
 {
