@@ -31,6 +31,7 @@ namespace Scan.State
             Settings.Printer = PrinterSettings.Deserialize();
             Settings.SMTP = SmtpSettings.Deserialize();
             Events = new Events(guiContext);
+            Events.ErrorOccurred += (_, e) => e.CtxResult.HandleErrorAsync(Task, guiContext);
             Data = new DataInfo(Task, Settings);
             History = new History(Data, Settings);
             PaperSizes = new PaperSizeHandler(Settings.System);
