@@ -28,6 +28,7 @@ public sealed class ManagedTask : IDisposable
     private PixelImage? memory, demo;
     private (int Width, int Height) lastSaved, lastImport;
     private volatile bool stop, cancel, scanning;
+    private int sequenceNumber;
 
     public ManagedTask()
     {
@@ -159,6 +160,8 @@ public sealed class ManagedTask : IDisposable
             return Task.FromResult(TaskErrors.NotInitialized);
         if (command == ScannerCommandType.StopScan)
             stop = true;
+        if (command == ScannerCommandType.SaveSequenceNumber)
+            sequenceNumber = parameters[0];
         return Task.FromResult(CtxResult.OK);
     }
 
@@ -173,7 +176,7 @@ public sealed class ManagedTask : IDisposable
     public Task<Tuple<CtxResult, bool>> IsCalibrated(LightCycleType mode) =>
         Task.FromResult(Tuple.Create(demo == null ? TaskErrors.NotInitialized : CtxResult.OK, demo != null));
 
-    public Task<LaserMetaData> GetLaserMetaData() => Task.FromResult(new LaserMetaData { scanRunning = scanning });
+    public Task<LaserMetaData> GetLaserMetaData() => Task.FromResult(new LaserMetaData { scanRunning = scanning, SequenceNumber = sequenceNumber });
 
     // Reads the description ('desc' tag, ICC v2 text or v4 multi-language) of an ICC profile.
     public Task<Tuple<CtxResult, string>> GetIccDescription(string path, int maxLength) => Task.Run(() =>
