@@ -8,6 +8,8 @@ using Scan.State;
 using TELSALIA.Logic.TaskWrapper.File;
 using FileFormatType = Scan.DataTypes.Enums.FileFormatType;
 
+[assembly: CollectionBehavior(DisableTestParallelization = true)]
+
 namespace Scan.Tests;
 
 /// <summary>Points the user data path (XDG_DATA_HOME) and the log at a temp folder while these tests run.</summary>

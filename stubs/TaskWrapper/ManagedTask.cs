@@ -324,15 +324,16 @@ public sealed class ManagedTask : IDisposable
         return cancel ? (TaskErrors.Cancelled, null) : (CtxResult.OK, image);
     }
 
+    // Turns, then mirrors, then crops: the area is in the coordinates of the turned and mirrored image.
     private static PixelImage FromMemory(PixelImage image, Memory.MemoryReaderOptions options)
     {
+        for (int turns = ((int)Math.Round(options.RotateInDegrees / 90) % 4 + 4) % 4; turns > 0; turns--)
+            image = image.RotateClockwise();
+        if (options.horizontalFlip)
+            image = image.FlipHorizontal();
         var area = Rectangle.Intersect(Rectangle.Round(options.Area), new Rectangle(0, 0, image.Width, image.Height));
         if (!area.IsEmpty && area.Size != new Size(image.Width, image.Height))
             image = image.Crop(area);
-        if (options.horizontalFlip)
-            image = image.FlipHorizontal();
-        for (int turns = ((int)Math.Round(options.RotateInDegrees / 90) % 4 + 4) % 4; turns > 0; turns--)
-            image = image.RotateClockwise();
         return image;
     }
 

@@ -6,28 +6,27 @@ namespace Scan.Helpers;
 public static class RotationHelper
 {
     /// <summary>
-    /// Maps a rectangle of the shown image (the data turned clockwise by <paramref name="degrees"/>, then mirrored
-    /// horizontally if <paramref name="mirror"/>) back onto the data of size <paramref name="size"/>.
+    /// Maps a rectangle of the data of size <paramref name="size"/> onto the shown image: the data turned clockwise
+    /// by <paramref name="degrees"/>, then mirrored horizontally if <paramref name="mirror"/>.
     /// </summary>
     public static RectangleF ToRotatedCoordinates(RectangleF rect, int degrees, bool mirror, Size size)
     {
-        PointF a = ToData(new PointF(rect.Left, rect.Top), degrees, mirror, size);
-        PointF b = ToData(new PointF(rect.Right, rect.Bottom), degrees, mirror, size);
+        PointF a = ToShown(new PointF(rect.Left, rect.Top), degrees, mirror, size);
+        PointF b = ToShown(new PointF(rect.Right, rect.Bottom), degrees, mirror, size);
         return RectangleF.FromLTRB(Math.Min(a.X, b.X), Math.Min(a.Y, b.Y), Math.Max(a.X, b.X), Math.Max(a.Y, b.Y));
     }
 
-    private static PointF ToData(PointF p, int degrees, bool mirror, Size size)
+    private static PointF ToShown(PointF p, int degrees, bool mirror, Size size)
     {
         degrees = ((degrees % 360) + 360) % 360;
-        float shownWidth = degrees % 180 == 0 ? size.Width : size.Height;
-        float u = mirror ? shownWidth - p.X : p.X;
-        float v = p.Y;
-        return degrees switch
+        PointF turned = degrees switch
         {
-            90 => new PointF(v, size.Height - u),
-            180 => new PointF(size.Width - u, size.Height - v),
-            270 => new PointF(size.Width - v, u),
-            _ => new PointF(u, v),
+            90 => new PointF(size.Height - p.Y, p.X),
+            180 => new PointF(size.Width - p.X, size.Height - p.Y),
+            270 => new PointF(p.Y, size.Width - p.X),
+            _ => p,
         };
+        float shownWidth = degrees % 180 == 0 ? size.Width : size.Height;
+        return mirror ? new PointF(shownWidth - turned.X, turned.Y) : turned;
     }
 }

@@ -31,7 +31,11 @@ namespace Scan.State
             Settings.Printer = PrinterSettings.Deserialize();
             Settings.SMTP = SmtpSettings.Deserialize();
             Events = new Events(guiContext);
-            Events.ErrorOccurred += (_, e) => e.CtxResult.HandleErrorAsync(Task, guiContext);
+            Events.ErrorOccurred += (_, e) =>
+            {
+                if (!e.CtxResult.IsOK())
+                    e.CtxResult.HandleErrorAsync(Task, guiContext);
+            };
             Data = new DataInfo(Task, Settings);
             History = new History(Data, Settings);
             PaperSizes = new PaperSizeHandler(Settings.System);
