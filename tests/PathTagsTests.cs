@@ -20,6 +20,7 @@ public class PathTagsTests : IDisposable
 
         Assert.Equal([Path.Combine(root, $"scan_{DateTime.Now:yyyy}_002.tif"), Path.Combine(root, $"scan_{DateTime.Now:yyyy}_003.tif")], names);
         Assert.Equal(Environment.UserName, PathTags.FormatString("<USER>", 1).Single());
+        Assert.Matches(@"^\d{4}-\d\d-\d\d_\d\d-\d\d-\d\d$", PathTags.FormatString("<DATE>_<TIME>", 1).Single());
     }
 
     [Theory]

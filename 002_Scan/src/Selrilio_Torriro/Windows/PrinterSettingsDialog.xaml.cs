@@ -444,7 +444,7 @@ namespace Scan.Windows
         case SourceMethod.BidirSource:
           {
             string bidirSource = sources.Hardcoded[ selectedIndex ];
-            var autoSelect = selectedIndex == 0 ? MediaSelectionMethod.None : MediaSelectionMethod.Source;
+            var autoSelect = selectedIndex == 0 ? MediaSelectionMethod.Media : MediaSelectionMethod.Source;
 
             state.Settings.Printer.MediaSelection = autoSelect;
             state.Settings.Printer.PaperSource = bidirSource;

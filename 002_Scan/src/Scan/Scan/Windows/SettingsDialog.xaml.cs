@@ -1,5 +1,6 @@
 using Scan.DataTypes.Enums;
 using Scan.ExtensionMethods;
+using Scan.Helpers;
 using Scan.State;
 using System.Windows;
 
@@ -32,6 +33,8 @@ public partial class SettingsDialog
 
     private void ScannerSettingsButton_Click(object sender, RoutedEventArgs e) => ScannerSettingsDialog.Show(this, state);
 
+    private void NetworkScannerButton_Click(object sender, RoutedEventArgs e) => NetworkScannerDialog.Show(this);
+
     private void SmtpButton_Click(object sender, RoutedEventArgs e) => SmtpSettingsDialog.Show(this, state);
 
     private void RegionButton_Click(object sender, RoutedEventArgs e)
@@ -45,6 +48,8 @@ public partial class SettingsDialog
     private void ProductImprovementButton_Click(object sender, RoutedEventArgs e) => ProductImprovementDataDialog.Show(this, state.Settings.System);
 
     private void SupportButton_Click(object sender, RoutedEventArgs e) => SupportDialog.Show(this, state);
+
+    private void ChangelogButton_Click(object sender, RoutedEventArgs e) => WebsiteHelper.OpenLocal(PathHelper.ChangelogFile());
 
     private async void CalibrateButton_Click(object sender, RoutedEventArgs e) => await CalibrateDialog.Show(this, state).ConfigureAwait(true);
 

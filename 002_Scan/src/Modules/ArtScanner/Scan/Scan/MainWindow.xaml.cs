@@ -32,7 +32,7 @@ namespace Scan
         private readonly SharedState state;
         private readonly ViewerWrapper viewer;
         private readonly TransferHandler transfer;
-        private readonly CancellationTokenSource emailCancelTokenSource = new();
+        private CancellationTokenSource emailCancelTokenSource = new();
         private readonly DispatcherTimer updateStopButtonTimer = new();
 
         public MainWindow(CommandLineArguments arguments, SystemSettings systemSettings)
@@ -425,7 +425,11 @@ namespace Scan
             }
 
             state.SetSettingsPanelState(SettingsPanelState.Off);
-            emailCancelTokenSource.TryReset();
+            if (!emailCancelTokenSource.TryReset())
+            {
+                emailCancelTokenSource.Dispose();
+                emailCancelTokenSource = new();
+            }
             await DoTransfer(ActionState.Emailing, ViewerStateType.Exporting, async () =>
             {
                 PipHelper.SendScanData(state.Settings, TELSALIA.Logic.TaskWrapper.TaskEngine.TransferSourceType.Email, "Email");

@@ -44,8 +44,11 @@ namespace TELSALIA.Logic.IO.FileSystem
 		public static IEnumerable<string> FormatString(string text, int count)
 		{
 			var now = DateTime.Now;
+			// Separators that are legal in a file name: <DATE> and <TIME> make no folders and no ':'
+			var format = (DateTimeFormatInfo)CultureInfo.CurrentCulture.DateTimeFormat.Clone();
+			format.DateSeparator = format.TimeSeparator = "-";
 			foreach (var pathTag in Enum.GetValues<PathTagType>().Distinct())
-				text = pathTag.Replace(text, false, now, CultureInfo.CurrentCulture.DateTimeFormat);
+				text = pathTag.Replace(text, false, now, format);
 
 			var counters = PathCounterTag.Find(text);
 			foreach (Match match in tag.Matches(text))
