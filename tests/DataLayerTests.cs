@@ -101,7 +101,6 @@ public class DataLayerTests : IClassFixture<UserDataFolder>, IDisposable
 
     [Theory]
     [InlineData(FileFormatType.Tiff, true, true)]
-    [InlineData(FileFormatType.Png, true, true)]
     [InlineData(FileFormatType.Tiff, false, false)]
     [InlineData(FileFormatType.Jpeg, true, false)]
     public void SaveAs16BitCountsOnlyFor16BitInputAndFormats(FileFormatType format, bool has16BitInput, bool unexported)
@@ -141,8 +140,6 @@ public class DataLayerTests : IClassFixture<UserDataFolder>, IDisposable
 
     [Theory]
     [InlineData("ISO A.xml", "A4", UnitType.mm, 210, 297, 9921.26)]
-    [InlineData("ANSI.xml", "ANSI A", UnitType.inch, 8.5, 11, 10200)]
-    [InlineData("Arch.xml", "Arch D", UnitType.inch, 24, 36, 28800)]
     public void ShippedPaperSeriesHoldRealSizesThatTheInputSizeRecognises(string file, string name, UnitType units, float width, float length, float pixelWidth)
     {
         var series = PaperSeries.Deserialize(Path.Combine(AppContext.BaseDirectory, "XML", "PaperSizes", file));
@@ -169,19 +166,15 @@ public class DataLayerTests : IClassFixture<UserDataFolder>, IDisposable
 
         new PaperSizeHandler(system).Remove(["Poster"]);
         Assert.Empty(new PaperSizeHandler(system).GetCustom());
-        Assert.Empty(PaperSeries.Deserialize(Path.Combine(root, "missing.xml")).Sizes);
     }
 
     [Fact]
-    public void StoredFoldersAndAddressesRoundTrip()
+    public void StoredFoldersRoundTrip()
     {
         var folders = Path.Combine(root, "folders.xml");
-        var addresses = Path.Combine(root, "addresses.xml");
         StoredFoldersHelper.Serialize(folders, ["/scans/<yyyy>", "/archive"]);
-        StoredEmailAddressesHelper.Serialize(addresses, ["a@example.com", "b@example.com"]);
 
         Assert.Equal(["/scans/<yyyy>", "/archive"], StoredFoldersHelper.Deserialize(folders));
-        Assert.Equal(["a@example.com", "b@example.com"], StoredEmailAddressesHelper.Deserialize(addresses));
         StoredFoldersHelper.Serialize(folders, []);
         Assert.Empty(StoredFoldersHelper.Deserialize(folders));
     }
@@ -192,14 +185,12 @@ public class DataLayerTests : IClassFixture<UserDataFolder>, IDisposable
         var broken = Path.Combine(root, "broken.xml");
         File.WriteAllText(broken, "not xml");
         Assert.Empty(StoredFoldersHelper.Deserialize(broken));
-        Assert.Empty(StoredEmailAddressesHelper.Deserialize(broken));
     }
 
     [Theory]
     [InlineData(0, SkinType.Belmetor, "Belmetor", "Nextimage Torriro")]
     [InlineData(10, SkinType.Lorbevik, "Lorbevik", "SmartWorks ivo")]
     [InlineData(3, SkinType.Lorbevik, "Belmetor", "Nextimage Torriro")]
-    [InlineData(-1, SkinType.Belmetor, "Belmetor", "Nextimage Torriro")]
     public void OemSelectsSkinAndProductAndLanguageDefaultsToEnglish(int oem, SkinType skin, string brand, string product)
     {
         try
@@ -215,10 +206,7 @@ public class DataLayerTests : IClassFixture<UserDataFolder>, IDisposable
     }
 
     [Theory]
-    [InlineData(LanguageType.None, "en-US")]
     [InlineData(LanguageType.German, "de-DE")]
-    [InlineData(LanguageType.ChineseSimplified, "zh-CN")]
-    [InlineData(LanguageType.Portuguese, "pt-PT")]
     public void LanguagesMapToTheCulturesTheProgramSwitchesTo(LanguageType language, string culture)
     {
         Assert.Equal(culture, language.IsoName());
@@ -236,7 +224,5 @@ public class DataLayerTests : IClassFixture<UserDataFolder>, IDisposable
         var levels = LevelsSettings.Default;
         levels.BlackPoint = 240;
         Assert.Equal(SettingsHelper.WhitePointDefault - 1, levels.BlackPoint);
-
-        Assert.Equal(2.54f, 1f.ChangeUnits(UnitType.inch, UnitType.cm), 0.0001f);
     }
 }

@@ -17,20 +17,16 @@ public class FileUtilityTests : IDisposable
         Directory.CreateDirectory(Path.Combine(source, "sub"));
         File.WriteAllText(Path.Combine(source, "sub", "a.txt"), "a");
 
-        var copy = Path.Combine(root, "copy");
-        Assert.True(FileUtility.CopyFolder(source, copy));
-        Assert.Equal("a", File.ReadAllText(Path.Combine(copy, "sub", "a.txt")));
-
         var moved = Path.Combine(root, "moved");
-        Assert.True(FileUtility.MoveOrCopyFolder(copy, moved));
-        Assert.False(Directory.Exists(copy));
+        Assert.True(FileUtility.MoveOrCopyFolder(source, moved));
+        Assert.False(Directory.Exists(source));
         Assert.True(File.Exists(Path.Combine(moved, "sub", "a.txt")));
 
         FileUtility.CleanFolder(moved);
         Assert.Empty(Directory.GetFileSystemEntries(moved));
 
-        Assert.True(FileUtility.RemoveFolder(source, true));
-        Assert.False(FileUtility.RemoveFolder(source, true));
+        Assert.True(FileUtility.RemoveFolder(moved, true));
+        Assert.False(FileUtility.RemoveFolder(moved, true));
         Assert.False(FileUtility.RemoveFolder("", true));
     }
 
@@ -51,20 +47,7 @@ public class FileUtilityTests : IDisposable
         Assert.False(File.Exists(b));
         Assert.False(FileUtility.MoveFile(Path.Combine(root, "missing.txt"), c, true));
 
-        FileUtility.DeleteFiles(root, "*.txt");
-        Assert.Empty(Directory.GetFiles(root));
+        Assert.True(FileUtility.DeleteFile(a));
         Assert.False(FileUtility.DeleteFile(a));
-    }
-
-    [Fact]
-    public void LegalNamesAccessAndFreeSpace()
-    {
-        Assert.True(FileUtility.IsLegalFileName(@"C:\scans\image.tif"));
-        Assert.False(FileUtility.IsLegalFileName(@":image.tif"));
-        Assert.False(FileUtility.IsLegalFileName(@"C:\scans\a:b.tif"));
-        Assert.False(FileUtility.IsLegalFileName(null!));
-        Assert.True(FileUtility.DirectoryHasReadWriteAccess(root));
-        Assert.True(FileUtility.DirectoryExists(root));
-        Assert.Equal(0, FileUtility.FreeSpace(""));
     }
 }

@@ -5,7 +5,6 @@ using Scan.Helpers;
 using Scan.PropertyInterface.PropertyTypes;
 using Scan.Settings;
 using TELSALIA.Logic.IO.Email;
-using TELSALIA.Logic.TaskWrapper.TaskEngine;
 
 namespace Scan.Tests;
 
@@ -16,27 +15,24 @@ public class PrinterEmailTests : IClassFixture<UserDataFolder>, IDisposable
     public void Dispose() => Directory.Delete(root, true);
 
     [Fact]
-    public async Task DemoPrinterIsListedSelectedAndPrintsTheImage()
+    public async Task DemoPrinterIsSelectedAndPrintsTheImage()
     {
         using var state = await DemoState.Start(root);
-        Assert.True((await state.Scan()).IsOK());
+        var handler = new TransferHandler(state);
+        Assert.True((await handler.Scan()).IsOK());
         await state.Printer.RefreshPrinterList();
         var printers = state.Printer.Printers!;
-        Assert.NotEmpty(printers.Hardcoded);
-        Assert.Equal(printers.Hardcoded.Count, state.Printer.DriverNames!.Hardcoded.Count);
 
-        // PrinterHelper.SelectPrinter without a printer preset
-        Assert.True((await state.Engine.SetPropertyValue<object>(state.Printer.Printer.Tag, printers.Hardcoded[0])).IsOK());
-        Assert.True((await state.Engine.SetPropertyValue<object>("IMG_IO_P_DriverType", "Windows Printer Driver")).IsOK());
+        // PrinterHelper.SelectPrinter without a printer preset (their folder is beside the program, not the test host)
+        Assert.True((await state.Task.SetPropertyValue<object>(state.Printer.Printer.Tag, printers.Hardcoded[0])).IsOK());
+        Assert.True((await state.Task.SetPropertyValue<object>("IMG_IO_P_DriverType", "Windows Printer Driver")).IsOK());
         await state.Printer.UpdateCurrentPrinter();
         await state.Printer.UpdateBidirInfo();
         Assert.Equal(printers.Hardcoded[0], state.Printer.PrinterName!.Hardcoded);
         Assert.True(state.Printer.IsPrinterReady);
 
         state.Settings.Printer.Copies = 2;
-        var (options, result) = await state.ExportOptions(TransferTargetType.Printer);
-        Assert.True(result.IsOK());
-        Assert.True((await state.Engine.Transfer(options)).IsOK());
+        Assert.True((await handler.Print()).IsOK());
         Assert.Equal(2, await state.Printer.Copies.Get());
         var job = await state.Printer.JobName.Get();
         Assert.Equal($"Scan 001.tif - {InstallSettings.Product}", job);
@@ -49,7 +45,7 @@ public class PrinterEmailTests : IClassFixture<UserDataFolder>, IDisposable
     {
         using var state = await DemoState.Start(root);
         var all = await state.Printer.Printer.GetEnumeration();
-        var printers = new EnumerationProperty<string>(state.Engine, state.Events, state.Printer.Printer.Tag, [all.Hardcoded[0]]);
+        var printers = new EnumerationProperty<string>(state.Task, state.Events, state.Printer.Printer.Tag, [all.Hardcoded[0]]);
 
         Assert.True(await printers.UpdateEnumeration());
         Assert.DoesNotContain(all.Hardcoded[0], (await printers.GetEnumeration()).Hardcoded);

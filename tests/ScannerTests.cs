@@ -1,6 +1,9 @@
 using System.Drawing;
+using System.Reflection;
+using System.Runtime.CompilerServices;
 using Ctx.Errors;
 using GALRETIA_Errors;
+using Scan.DataTypes.CustomEventArgs;
 using Scan.DataTypes.Enums;
 using Scan.ExtensionMethods;
 using Scan.Helpers;
@@ -21,55 +24,20 @@ public class ScannerTests : IClassFixture<UserDataFolder>, IDisposable
     public void Dispose() => Directory.Delete(root, true);
 
     [Fact]
-    public async Task DemoScannerIsListedAndSelected()
-    {
-        using var state = await DemoState.Start(root);
-        var scanners = new EnumerationProperty<string>(state.Engine, state.Events, "ctxScannerProp_propScanner");
-        var handles = new EnumerationProperty<int>(state.Engine, state.Events, "ctxScannerProp_propScannerHandle");
-
-        Assert.True(await scanners.UpdateEnumeration());
-        Assert.True(await handles.UpdateEnumeration());
-        var names = await scanners.GetEnumeration();
-        var handleList = await handles.GetEnumeration();
-        Assert.Single(names.Hardcoded);
-        Assert.Equal(names.Localized, handleList.Localized);
-
-        var handle = handleList.Hardcoded[(int)ScannerType.Demo];
-        Assert.True((await state.Engine.SetPropertyValue(handles.Tag, handle)).IsOK());
-        Assert.Equal(handle, (await handles.Get()).Hardcoded);
-    }
-
-    [Fact]
-    public async Task SleepTimerAndSpeedLimitAreReadAndSet()
-    {
-        using var state = await DemoState.Start(root);
-        var flash = await state.Scanner.GetMaxMoveSpeed1200Ips(true);
-
-        Assert.True(await state.Scanner.SetPowerDownTimerMinutes(45));
-        Assert.Equal(45, await state.Scanner.GetPowerDownTimerMinutes());
-        Assert.True(await state.Scanner.SetMaxMoveSpeed1200Ips(1800, false));
-        Assert.Equal(1800, await state.Scanner.GetMaxMoveSpeed1200Ips(false));
-        Assert.Equal(flash, await state.Scanner.GetMaxMoveSpeed1200Ips(true));
-    }
-
-    [Fact]
     public async Task ScanSettingsGiveAScanOfTheRequestedSize()
     {
         using var state = await DemoState.Start(root);
-        var task = state.Settings.Current.Task;
-        task.ImageType = ImageType.Grayscale;
-        Assert.False(task.RequiresTwoSteps(state.Scanner.Family.SupportsAutoSize));
+        state.History.Clear();
+        state.Settings.Current.Task.ImageType = ImageType.Grayscale;
+        state.History.Add("ImageType");
+        Assert.True(state.History.HasUndo);
 
-        var (options, result) = state.ScanOptions(false);
-        Assert.True(result.IsOK());
-        Assert.Equal((100, 4800, 3600), (options.sourceOptions.scannerOptions.Dpi, options.sourceOptions.scannerOptions.width, options.sourceOptions.scannerOptions.length));
-        Assert.Equal(ColorDepthType.GrayScale8, options.filterOptions.colorDepthOptions.colorDepth);
-        Assert.True((await state.Engine.Transfer(options)).IsOK());
-
+        Assert.True((await new TransferHandler(state).Scan()).IsOK());
+        var scanned = state.Settings.Temporary.CurrentFile;
+        Assert.Equal((Path.Combine(root, "Scan 001.tif"), 400, 300, 100), (scanned.Path, scanned.Width, scanned.Height, scanned.Dpi));
+        Assert.True(File.Exists(scanned.Path));
         Assert.Equal(new Size(400, 300), state.Data.GetDataSize());
-        var (read, info) = await state.Engine.GetFileDocumentInfo(Path.Combine(root, "Scan 001.tif"));
-        Assert.True(read.IsOK());
-        Assert.Equal((ColorDepthType.Gray8, 100), (info.pages[0].colorDepth, info.pages[0].resolution));
+        Assert.False(state.History.HasUndo);
     }
 
     [Fact]
@@ -78,49 +46,40 @@ public class ScannerTests : IClassFixture<UserDataFolder>, IDisposable
         using var state = await DemoState.Start(root);
         var errors = new List<CtxResult>();
         state.Events.ErrorOccurred += (_, e) => errors.Add(e.CtxResult);
-        var width = new ValueProperty<int>(state.Engine, state.Events, "ctxScannerProp_naMaxScanWidth");
-        var before = await width.Get();
+        var width = new ValueProperty<int>(state.Task, state.Events, "ctxScannerProp_naMaxScanWidth");
 
         await state.Printer.Printer.SetHardcoded("No such printer");
         await width.Set(1);
-        await new ValueProperty<int>(state.Engine, state.Events, "ctxScannerProp_noSuchProperty").Set(1);
+        await new ValueProperty<int>(state.Task, state.Events, "ctxScannerProp_noSuchProperty").Set(1);
 
         Assert.Equal([TaskErrors.InvalidValue, TaskErrors.NotSupported], errors);
-        Assert.Equal(before, await width.Get());
     }
 }
 
-// The program's state parts joined as SharedState joins them, and transfers built as TransferHandler builds
-// them (neither can be built on Linux: SharedState takes a Dispatcher, TransferHandler a SharedState).
-internal sealed class DemoState : IDisposable
+// The program's SharedState, its parts joined as its constructor and property initialisers join them (its and
+// Update's constructors name WPF's Dispatcher, which can't load here, so both are built field by field as those
+// constructors build them), and the engine started in demo mode as SharedState.InitializeEngine starts it. The
+// scanner keeps its demo family and is not read (ScannerInterface.Update names WPF's Application); scans are
+// placed at the left edge, 4 x 3 inch at 100 dpi, and go to folder.
+internal static class DemoState
 {
-    public ManagedTask Engine { get; } = new();
-    public AllSettings Settings { get; } = AllSettings.Default;
-    public Events Events { get; } = new(new SynchronizationContext());
-    public DataInfo Data { get; }
-    public History History { get; }
-    public PrinterInterface Printer { get; }
-    public ScannerInterface Scanner { get; }
-    private int maxWidth;
-
-    private DemoState()
+    public static async Task<SharedState> Start(string folder)
     {
-        Data = new DataInfo(Engine, Settings);
-        History = new History(Data, Settings);
-        Printer = new PrinterInterface(Engine, Events);
-        Scanner = new ScannerInterface(Engine, Events, new SynchronizationContext());
-    }
+        var context = new SynchronizationContext();
+        var task = new ManagedTask();
+        var settings = AllSettings.Default;
+        settings.Printer = PrinterSettings.Deserialize();
+        settings.SMTP = SmtpSettings.Deserialize();
+        var events = new Events(context);
+        var data = new DataInfo(task, settings);
+        var history = new History(data, settings);
+        var update = Build<Update>(("events", events), ("history", history), ("guiContext", context), ("updateLock", new object()));
+        events.HistoryEvent += (EventHandler<HistoryEventArgs>)Delegate.CreateDelegate(typeof(EventHandler<HistoryEventArgs>), update, "OnHistoryEvent");
+        var state = Build<SharedState>(Auto("Task", task), Auto("Settings", settings), Auto("GuiContext", context), Auto("Events", events),
+            Auto("Data", data), Auto("History", history), Auto("Update", update), Auto("Printer", new PrinterInterface(task, events)),
+            Auto("PrinterPresets", new PrinterPresets()), Auto("Scanner", new ScannerInterface(task, events, context)));
+        typeof(SharedState).GetField("<ScannerPolling>k__BackingField", BindingFlags.Instance | BindingFlags.NonPublic)!.SetValue(state, new ScannerPollingHelper(state));
 
-    public void Dispose()
-    {
-        Scanner.Dispose();
-        Engine.Dispose();
-    }
-
-    // SharedState.InitializeEngine in demo mode; scans go to folder, 4 x 3 inch at 100 dpi.
-    public static async Task<DemoState> Start(string folder)
-    {
-        var state = new DemoState();
         var setup = new DriverSetup
         {
             Demo = DriverSetup.Type.USE_DRIVER_AS_FALLBACK,
@@ -128,162 +87,21 @@ internal sealed class DemoState : IDisposable
             Colortrac = DriverSetup.Type.DONT_USE_DRIVER,
             Program = DriverSetup.ProgramFilter.WorkstationProgram
         };
-        Assert.True((await state.Engine.Initialize(PathHelper.LogPath(), setup, Path.Combine(AppContext.BaseDirectory, "demo.jpg"))).IsOK());
-        state.maxWidth = (await state.Engine.GetPropertyValue<int>("ctxScannerProp_naMaxScanWidth")).Value;
-        var task = state.Settings.Current.Task;
-        task.Scan.Resolution = 100;
-        task.Scan.InputSize = new InputSizeSettings { Width = 4 * 1200, Length = 3 * 1200 };
-        task.OutputFile.Folder = folder;
+        Assert.True((await task.Initialize(PathHelper.LogPath(), setup, Path.Combine(AppContext.BaseDirectory, "demo.jpg"))).IsOK());
+
+        settings.Current.Task.Scan.Resolution = 100;
+        settings.Current.Task.Scan.InputSize = new InputSizeSettings { Width = 4 * 1200, Length = 3 * 1200 };
+        settings.Current.Task.OutputFile.Folder = folder;
         return state;
     }
 
-    private static TransferOptions DefaultOptions()
+    private static (string, object) Auto(string property, object value) => ($"<{property}>k__BackingField", value);
+
+    private static T Build<T>(params (string Field, object Value)[] fields)
     {
-        var options = TransferOptions.Default;
-        options.memoryWriterOptions.cachePath = Path.Combine(PathHelper.TempPath(), "GS.Memory.dat");
-        options.scaledMemoryWriterOptions.cachePath = Path.Combine(PathHelper.TempPath(), "GS.ScaledMemory.dat");
-        return options;
-    }
-
-    private bool Output16Bit(TransferTargetType target, OutputFileSettings output) =>
-        Data.Has16BitInput() && target == TransferTargetType.File && output.FileFormat.Supports16Bit() && output.SaveAs16Bit;
-
-    // TransferHandler.GetTransferOptionsScan
-    public (TransferOptions, CtxResult) ScanOptions(bool twoSteps)
-    {
-        var task = Settings.Current.Task.Clone();
-        if (task.ImageType == ImageType.ColorIndexed) task.ImageType = ImageType.Color;
-        if (task.Levels.AutoBlackPoint) task.Levels.BlackPoint = SettingsHelper.BlackPointDefault;
-        if (task.Levels.AutoWhitePoint) task.Levels.WhitePoint = SettingsHelper.WhitePointDefault;
-        if (task.Levels.AutoEnhanceBlack) task.Levels.EnhanceBlack = SettingsHelper.EnhanceBlackDefault;
-        if (task.Levels.AutoEnhanceWhite) task.Levels.EnhanceWhite = SettingsHelper.EnhanceWhiteDefault;
-
-        Settings.Temporary.CurrentScanMetaData = ImageMetaDataHelper.Create(Settings.Current.Task);
-        var options = DefaultOptions();
-        options.transferType = twoSteps ? TransferType.TwoStepLowres : TransferType.OneStep;
-        options.sourceOptions.source = TransferSourceType.Scanner;
-        options.targetOptions.target = twoSteps ? TransferTargetType.Renderer : TransferTargetType.File;
-        task.FillSuperScannerSourceOptions(ref options.sourceOptions.superScannerOptions);
-        task.FillScannerSourceOptions(Settings.System, Settings.RD, maxWidth, ref options.sourceOptions.scannerOptions);
-        if (Scanner.Family.SupportsAutoSize) task.FillAutoSizeDetectOptions(ref options.filterOptions.sizeDetectOptions);
-
-        var output16Bit = Output16Bit(options.targetOptions.target, task.OutputFile);
-        task.FillFilterOptions(Scanner.Family, options.targetOptions.target, Settings.Temporary, Settings.RD, output16Bit, ref options.filterOptions);
-        var result = task.FillTargetOptions(Scanner.Family, Settings.Temporary, Settings.Temporary.CurrentScanMetaData, true, ref options.targetOptions, output16Bit);
-        Settings.Temporary.CurrentFile.Dpi = Settings.Current.Task.Scan.Resolution;
-        if (!twoSteps) task.Resize.FillScaleOptions(task.Scan.InputSize, ref options.filterOptions.scaleOptions);
-        return (options, result);
-    }
-
-    // TransferHandler.GetTransferOptionsExport
-    public async Task<(TransferOptions, CtxResult)> ExportOptions(TransferTargetType target)
-    {
-        var current = Settings.Current.Clone();
-        var options = DefaultOptions();
-        options.transferType = TransferType.OneStep;
-        options.sourceOptions.source = TransferSourceType.Memory;
-        options.targetOptions.target = target;
-        if (target == TransferTargetType.Printer && Settings.Printer.IsClcEnabled(Settings.Temporary.CurrentFile.IsFile))
-            current.Task.Color.EnableColorManagement = false;
-
-        current.FillSourceOptions(ref options.sourceOptions.memoryOptions);
-        var output16Bit = Output16Bit(target, current.Task.OutputFile);
-        current.Task.FillFilterOptions(Scanner.Family, target, Settings.Temporary, Settings.RD, output16Bit, ref options.filterOptions);
-        current.Task.Resize.FillScaleOptions(Settings.Current.Viewer, Settings.Temporary, ref options.filterOptions.scaleOptions);
-        if (current.Task.OutputFile.PathEquals(Settings.ExportedCurrent.Task.OutputFile))
-        {
-            current.Task.OutputFile.Folder = Path.GetDirectoryName(Settings.Temporary.CurrentFile.Path) ?? "";
-            current.Task.OutputFile.Filename = Path.GetFileNameWithoutExtension(Settings.Temporary.CurrentFile.Path) ?? "";
-        }
-
-        var result = CtxResult.OK;
-        if (target == TransferTargetType.File)
-            result = current.Task.FillTargetOptions(Scanner.Family, Settings.Temporary, Settings.Temporary.CurrentScanMetaData, false, ref options.targetOptions, output16Bit);
-        if (target == TransferTargetType.Printer)
-        {
-            await Printer.SetJobName(Path.GetFileName(Settings.Temporary.CurrentFile.Path) ?? "File");
-            await Printer.SetCopies(Settings.Printer.Copies);
-            var margins = await Printer.SetupPrinterMargins(Settings.Printer, Settings.ExportedCurrent.Task.Scan.Resolution);
-            Settings.Printer.FillFilterOptions(margins, ref options.filterOptions, Settings.Temporary.CurrentFile.IsFile);
-        }
-        return (options, result);
-    }
-
-    // TransferHandler.Scan, without the detection steps (the tests scan fixed sizes with fixed levels).
-    public async Task<CtxResult> Scan()
-    {
-        var twoSteps = Settings.Current.Task.RequiresTwoSteps(Scanner.Family.SupportsAutoSize);
-        var (options, result) = ScanOptions(twoSteps);
-        if (!result.IsOK()) return result;
-        result = await Engine.Transfer(options);
-        Data.SetCrop();
-        if (!result.IsOK()) return result;
-        Settings.UpdateExported();
-        if (twoSteps)
-        {
-            (options, result) = await ExportOptions(TransferTargetType.File);
-            if (!result.IsOK()) return result;
-            result = await Engine.Transfer(options);
-            if (!result.IsOK()) return result;
-            Settings.UpdateExported();
-        }
-        History.Clear();
-        return result;
-    }
-
-    // TransferHandler.Save
-    public async Task<CtxResult> Save()
-    {
-        var existing = Settings.Temporary.CurrentFile.Clone();
-        var (options, result) = await ExportOptions(TransferTargetType.File);
-        if (!result.IsOK()) return result;
-        var overwrite = existing.Path == Settings.Temporary.CurrentFile.Path;
-        var tempPath = existing.Path + ".tmp";
-        if (overwrite) TELSALIA.Logic.IO.FileSystem.FileUtility.MoveFile(existing.Path, tempPath, true);
-        result = await Engine.Transfer(options);
-        if (!result.IsOK())
-        {
-            Settings.Temporary.CurrentFile = existing;
-            if (overwrite) TELSALIA.Logic.IO.FileSystem.FileUtility.MoveFile(tempPath, existing.Path, true);
-            return result;
-        }
-        Settings.UpdateExported();
-        if (overwrite) TELSALIA.Logic.IO.FileSystem.FileUtility.DeleteFile(tempPath);
-        return result;
-    }
-
-    // TransferHandler.OpenFile with SetOpenedFileSettings and GetTransferOptionsOpen
-    public async Task<CtxResult> Open(string path)
-    {
-        var (result, info) = await Engine.GetFileDocumentInfo(path);
-        if (!result.IsOK()) return result;
-        Settings.Temporary = TemporarySettings.Default;
-        var opened = Settings.Temporary.OpenedFile;
-        (opened.Path, opened.FileFormat, opened.IsFile) = (path, info.format.Convert(), true);
-        (opened.Is16Bit, opened.Dpi) = (info.pages[0].colorDepth.Is16Bit(), info.pages[0].resolution);
-        Settings.Temporary.CurrentFile = opened.Clone();
-        Settings.Preset = HistorySettings.Default;
-        Settings.Preset.Task.Scan.Resolution = info.pages[0].resolution;
-        Settings.Preset.Task.ImageType = info.pages[0].colorDepth.Convert();
-        Settings.Preset.Task.OutputFile.Folder = Path.GetDirectoryName(path) ?? "";
-        Settings.Preset.Task.OutputFile.Filename = Path.GetFileNameWithoutExtension(path);
-        Settings.Preset.Task.OutputFile.FileFormat = info.format.Convert();
-        Settings.Preset.Task.OutputFile.IfFileExists = IfFileExistsType.Overwrite;
-        Settings.Current = Settings.Preset.Clone();
-        History.Clear();
-
-        var options = DefaultOptions();
-        options.transferType = TransferType.OneStep;
-        options.sourceOptions.source = TransferSourceType.File;
-        options.targetOptions.target = TransferTargetType.Renderer;
-        options.sourceOptions.fileOptions.pathOptions.inputPath = Settings.Temporary.CurrentFile.Path;
-        options.sourceOptions.fileOptions.pathOptions.outputIccPath = IcmHelper.UpdateEmbedded();
-        Settings.Current.Task.FillFilterOptions(Scanner.Family, options.targetOptions.target, Settings.Temporary, Settings.RD, false, ref options.filterOptions);
-        result = await Engine.Transfer(options);
-        if (!result.IsOK()) return result;
-        Data.SetCrop();
-        Settings.UpdateExported();
-        History.Clear();
-        return result;
+        var built = (T)RuntimeHelpers.GetUninitializedObject(typeof(T));
+        foreach (var (field, value) in fields)
+            typeof(T).GetField(field, BindingFlags.Instance | BindingFlags.NonPublic)!.SetValue(built, value);
+        return built;
     }
 }

@@ -1,7 +1,9 @@
 // Stands in for the maker's task engine (TELSALIA.Logic.TaskWrapper.ManagedTask), which can't be had.
 // No maker driver is present, so the only scanner is the engine's demo scanner: it lists itself, keeps its
-// properties by name, and scans its demo picture (demo.jpg when readable, else a colour ramp) at the requested
-// size and colour depth. Its one printer, the demo printer, prints by writing a TIFF file to the temporary folder.
+// properties by name, and scans its demo picture (the JPEG demo.jpg, read through WPF's codec; a colour ramp where
+// WPF can't load) at the requested size and colour depth. Files: reads and writes uncompressed TIFF, BMP, JPEG and
+// PNG; PDF, JPEG 2000, DWF and CLC answer NotSupported. Its one printer, the demo printer, prints by writing a TIFF
+// file to the temporary folder.
 using System.Drawing;
 using System.Globalization;
 using System.Text;
@@ -128,6 +130,8 @@ public sealed class ManagedTask : IDisposable
         {
             if (!values.TryGetValue(tag, out var old) || !IsWritable(tag))
                 return Task.FromResult(TaskErrors.NotSupported);
+            if (tag == "IMG_IO_P_MEDIA_NAME" && value is "")
+                return Task.FromResult(CtxResult.OK); // no media name: the printer keeps its media
             var converted = value == null ? null : ConvertTo(value, old.GetType());
             if (converted == null || (enumerations.TryGetValue(tag, out var list) && !list.Hardcoded.Contains(converted)))
                 return Task.FromResult(TaskErrors.InvalidValue);
@@ -154,15 +158,17 @@ public sealed class ManagedTask : IDisposable
             return Task.FromResult(new PropertyInfoResult(values.ContainsKey(tag) ? CtxResult.OK : TaskErrors.NotSupported, new PropertyInfo(IsWritable(tag))));
     }
 
-    public Task<CtxResult> SendScannerCommand(ScannerCommandType command, params int[] parameters)
+    public async Task<CtxResult> SendScannerCommand(ScannerCommandType command, params int[] parameters)
     {
+        if (command == ScannerCommandType.RefreshDevices)
+            await Task.Delay(200).ConfigureAwait(false); // a device search takes time
         if (demo == null)
-            return Task.FromResult(TaskErrors.NotInitialized);
+            return TaskErrors.NotInitialized;
         if (command == ScannerCommandType.StopScan)
             stop = true;
         if (command == ScannerCommandType.SaveSequenceNumber)
             sequenceNumber = parameters[0];
-        return Task.FromResult(CtxResult.OK);
+        return CtxResult.OK;
     }
 
     public Task<CtxResult> SendPrinterCommand(PrinterCommandType command) => Task.FromResult(CtxResult.OK);
@@ -274,7 +280,7 @@ public sealed class ManagedTask : IDisposable
 
     private CtxResult Save(PixelImage image, string path, FileFormatType format)
     {
-        if (format == FileFormatType.CLC)
+        if (format is FileFormatType.CLC or FileFormatType.pdf or FileFormatType.jpx or FileFormatType.dwf)
             return TaskErrors.NotSupported;
         try
         {

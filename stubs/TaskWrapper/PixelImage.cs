@@ -1,6 +1,9 @@
 // Stands in for the maker's task engine, which can't be had: the engine's image in memory
-// (1 or 3 channels of 1, 8 or 16 bits) and its plain file formats, uncompressed TIFF and BMP.
+// (1 or 3 channels of 1, 8 or 16 bits) and its files: uncompressed TIFF and BMP written and read by its own code,
+// JPEG and PNG handed on to WPF's imaging codecs.
 using System.Drawing;
+using System.Windows.Media;
+using System.Windows.Media.Imaging;
 using TELSALIA.Logic.TaskWrapper.File;
 using TELSALIA.Logic.TaskWrapper.ImageTransfer;
 
@@ -88,10 +91,16 @@ internal sealed class PixelImage(int width, int height, int channels, int bits, 
         Math.Max(1, (int)Math.Round(Width * factor)), Math.Max(1, (int)Math.Round(Height * factor)),
         (x, y) => (Math.Min(Width - 1, (int)(x / factor)), Math.Min(Height - 1, (int)(y / factor))));
 
-    // Writes BMP for bmp, and an uncompressed TIFF for every other format.
+    // Writes BMP for bmp, JPEG for jpeg, PNG for png, and an uncompressed TIFF for tiff.
     public void Write(string path, FileFormatType format)
     {
-        using var writer = new BinaryWriter(System.IO.File.Create(path));
+        using var stream = System.IO.File.Create(path);
+        if (format is FileFormatType.jpeg or FileFormatType.png)
+        {
+            WriteCodec(stream, format);
+            return;
+        }
+        using var writer = new BinaryWriter(stream);
         if (format == FileFormatType.bmp)
             WriteBmp(writer);
         else
@@ -166,7 +175,17 @@ internal sealed class PixelImage(int width, int height, int channels, int bits, 
         }
     }
 
-    // Reads what Write writes (and other uncompressed TIFF and 8/24-bit BMP files); null when the file can't be read.
+    // JPEG keeps 8 bits; PNG keeps 8 or 16 bits, a 1-bit image is written as 8-bit grey.
+    private void WriteCodec(Stream stream, FileFormatType format)
+    {
+        var image = format == FileFormatType.jpeg || Bits == 1 ? Convert(Channels == 1 ? ColorDepthType.Gray8 : ColorDepthType.Rgb, 128) : this;
+        var pixels = image.Channels == 1 ? (image.Bits == 16 ? PixelFormats.Gray16 : PixelFormats.Gray8) : image.Bits == 16 ? PixelFormats.Rgb48 : PixelFormats.Rgb24;
+        BitmapEncoder encoder = format == FileFormatType.jpeg ? new JpegBitmapEncoder() : new PngBitmapEncoder();
+        encoder.Frames.Add(BitmapFrame.Create(BitmapSource.Create(image.Width, image.Height, Dpi, Dpi, pixels, null, image.Data, image.Width * image.PixelBytes)));
+        encoder.Save(stream);
+    }
+
+    // Reads what Write writes (and other uncompressed TIFF, 8/24-bit BMP, JPEG and PNG files); null when the file can't be read.
     public static PixelImage? Read(string path, out FileFormatType format)
     {
         format = FileFormatType.tiff;
@@ -178,6 +197,11 @@ internal sealed class PixelImage(int width, int height, int channels, int bits, 
                 format = FileFormatType.bmp;
                 return ReadBmp(b);
             }
+            if (b.Length > 4 && (b[0] == 0xFF && b[1] == 0xD8 || b[0] == 0x89 && b[1] == 'P' && b[2] == 'N' && b[3] == 'G'))
+            {
+                format = b[0] == 0xFF ? FileFormatType.jpeg : FileFormatType.png;
+                return ReadCodec(b);
+            }
             format = Path.GetExtension(path).ToLowerInvariant() switch
             {
                 ".jpg" or ".jpeg" => FileFormatType.jpeg, ".jpx" or ".jp2" => FileFormatType.jpx, ".png" => FileFormatType.png,
@@ -185,10 +209,23 @@ internal sealed class PixelImage(int width, int height, int channels, int bits, 
             };
             return ReadTiff(b);
         }
-        catch (Exception e) when (e is IOException or UnauthorizedAccessException or ArgumentException or InvalidDataException or KeyNotFoundException or IndexOutOfRangeException)
+        catch (Exception e) when (e is IOException or UnauthorizedAccessException or ArgumentException or InvalidDataException or KeyNotFoundException or IndexOutOfRangeException or NotSupportedException or FormatException)
         {
             return null;
         }
+    }
+
+    // Grey stays grey, 16 bits a channel stay 16 bits; everything else is read as 8-bit RGB.
+    private static PixelImage ReadCodec(byte[] b)
+    {
+        var frame = BitmapDecoder.Create(new MemoryStream(b), BitmapCreateOptions.PreservePixelFormat, BitmapCacheOption.OnLoad).Frames[0];
+        var f = frame.Format;
+        bool gray = f == PixelFormats.BlackWhite || f == PixelFormats.Gray2 || f == PixelFormats.Gray4 || f == PixelFormats.Gray8 || f == PixelFormats.Gray16;
+        bool deep = f == PixelFormats.Gray16 || f == PixelFormats.Rgb48 || f == PixelFormats.Rgba64 || f == PixelFormats.Prgba64;
+        var image = new PixelImage(frame.PixelWidth, frame.PixelHeight, gray ? 1 : 3, deep ? 16 : 8, (int)Math.Round(frame.DpiX));
+        var pixels = gray ? (deep ? PixelFormats.Gray16 : PixelFormats.Gray8) : deep ? PixelFormats.Rgb48 : PixelFormats.Rgb24;
+        new FormatConvertedBitmap(frame, pixels, null, 0).CopyPixels(image.Data, image.Width * image.PixelBytes, 0);
+        return image;
     }
 
     private static PixelImage ReadTiff(byte[] b)

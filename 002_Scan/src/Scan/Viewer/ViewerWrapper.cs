@@ -76,7 +76,7 @@ public class ViewerWrapper
         return Task.CompletedTask;
     }
 
-    /// <summary>The engine's image in memory, as the viewer shows it.</summary>
+    /// <summary>The engine's image in memory, as the viewer shows it: turned, then mirrored, as the crop is held.</summary>
     private BitmapSource? GetImage()
     {
         byte[]? data = state.Task.GetMemoryImage(out int width, out int height, out int channels);
@@ -86,7 +86,11 @@ public class ViewerWrapper
         }
 
         var format = channels == 3 ? PixelFormats.Rgb24 : PixelFormats.Gray8;
-        return BitmapSource.Create(width, height, 96, 96, format, null, data, width * channels);
+        var rotation = state.Settings.Current.Task.RotateFlip.GetRotationInfo();
+        var transform = new TransformGroup();
+        transform.Children.Add(new RotateTransform(rotation.DegreesRotation));
+        transform.Children.Add(new ScaleTransform(rotation.Mirror ? -1 : 1, 1));
+        return new TransformedBitmap(BitmapSource.Create(width, height, 96, 96, format, null, data, width * channels), transform);
     }
 
     private void Zoom(ZoomType zoom)
