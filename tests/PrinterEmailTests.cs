@@ -20,14 +20,9 @@ public class PrinterEmailTests : IClassFixture<UserDataFolder>, IDisposable
         using var state = await DemoState.Start(root);
         var handler = new TransferHandler(state);
         Assert.True((await handler.Scan()).IsOK());
-        await state.Printer.RefreshPrinterList();
+        await state.Printer.UpdateIfNeccessary();
         var printers = state.Printer.Printers!;
-
-        // PrinterHelper.SelectPrinter without a printer preset (their folder is beside the program, not the test host)
-        Assert.True((await state.Task.SetPropertyValue<object>(state.Printer.Printer.Tag, printers.Hardcoded[0])).IsOK());
-        Assert.True((await state.Task.SetPropertyValue<object>("IMG_IO_P_DriverType", "Windows Printer Driver")).IsOK());
-        await state.Printer.UpdateCurrentPrinter();
-        await state.Printer.UpdateBidirInfo();
+        await PrinterHelper.SelectPrinter(printers.Hardcoded[0], state.Printer.DriverNames!.Hardcoded[0], state, state.GuiContext);
         Assert.Equal(printers.Hardcoded[0], state.Printer.PrinterName!.Hardcoded);
         Assert.True(state.Printer.IsPrinterReady);
 

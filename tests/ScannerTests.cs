@@ -58,7 +58,8 @@ public class ScannerTests : IClassFixture<UserDataFolder>, IDisposable
 
 // The program's SharedState, its parts joined as its constructor and property initialisers join them (its and
 // Update's constructors name WPF's Dispatcher, which can't load here, so both are built field by field as those
-// constructors build them), and the engine started in demo mode as SharedState.InitializeEngine starts it. The
+// constructors build them; the error box that its constructor hooks to ErrorOccurred is a window and left out),
+// and the engine started in demo mode as SharedState.InitializeEngine starts it. The
 // scanner keeps its demo family and is not read (ScannerInterface.Update names WPF's Application); scans are
 // placed at the left edge, 4 x 3 inch at 100 dpi, and go to folder.
 internal static class DemoState
@@ -73,11 +74,14 @@ internal static class DemoState
         var events = new Events(context);
         var data = new DataInfo(task, settings);
         var history = new History(data, settings);
+        var printerPresets = new PrinterPresets(); // their folder is beside the program: here the test's output folder
+        typeof(PrinterPresets).GetField("<Predefined>k__BackingField", BindingFlags.Instance | BindingFlags.NonPublic)!
+            .SetValue(printerPresets, Path.Combine(AppContext.BaseDirectory, "XML", "Printers"));
         var update = Build<Update>(("events", events), ("history", history), ("guiContext", context), ("updateLock", new object()));
         events.HistoryEvent += (EventHandler<HistoryEventArgs>)Delegate.CreateDelegate(typeof(EventHandler<HistoryEventArgs>), update, "OnHistoryEvent");
         var state = Build<SharedState>(Auto("Task", task), Auto("Settings", settings), Auto("GuiContext", context), Auto("Events", events),
             Auto("Data", data), Auto("History", history), Auto("Update", update), Auto("Printer", new PrinterInterface(task, events)),
-            Auto("PrinterPresets", new PrinterPresets()), Auto("Scanner", new ScannerInterface(task, events, context)));
+            Auto("PrinterPresets", printerPresets), Auto("Scanner", new ScannerInterface(task, events, context)));
         typeof(SharedState).GetField("<ScannerPolling>k__BackingField", BindingFlags.Instance | BindingFlags.NonPublic)!.SetValue(state, new ScannerPollingHelper(state));
 
         var setup = new DriverSetup
