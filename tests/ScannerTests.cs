@@ -75,14 +75,13 @@ internal static class DemoState
         var data = new DataInfo(task, settings);
         var history = new History(data, settings);
         var printerPresets = new PrinterPresets(); // their folder is beside the program: here the test's output folder
-        typeof(PrinterPresets).GetField("<Predefined>k__BackingField", BindingFlags.Instance | BindingFlags.NonPublic)!
-            .SetValue(printerPresets, Path.Combine(AppContext.BaseDirectory, "XML", "Printers"));
+        Set(printerPresets, Auto("Predefined", Path.Combine(AppContext.BaseDirectory, "XML", "Printers")));
         var update = Build<Update>(("events", events), ("history", history), ("guiContext", context), ("updateLock", new object()));
         events.HistoryEvent += (EventHandler<HistoryEventArgs>)Delegate.CreateDelegate(typeof(EventHandler<HistoryEventArgs>), update, "OnHistoryEvent");
         var state = Build<SharedState>(Auto("Task", task), Auto("Settings", settings), Auto("GuiContext", context), Auto("Events", events),
             Auto("Data", data), Auto("History", history), Auto("Update", update), Auto("Printer", new PrinterInterface(task, events)),
             Auto("PrinterPresets", printerPresets), Auto("Scanner", new ScannerInterface(task, events, context)));
-        typeof(SharedState).GetField("<ScannerPolling>k__BackingField", BindingFlags.Instance | BindingFlags.NonPublic)!.SetValue(state, new ScannerPollingHelper(state));
+        Set(state, Auto("ScannerPolling", new ScannerPollingHelper(state)));
 
         var setup = new DriverSetup
         {
@@ -104,8 +103,11 @@ internal static class DemoState
     private static T Build<T>(params (string Field, object Value)[] fields)
     {
         var built = (T)RuntimeHelpers.GetUninitializedObject(typeof(T));
-        foreach (var (field, value) in fields)
-            typeof(T).GetField(field, BindingFlags.Instance | BindingFlags.NonPublic)!.SetValue(built, value);
+        foreach (var field in fields)
+            Set(built, field);
         return built;
     }
+
+    private static void Set(object target, (string Field, object Value) field) =>
+        target.GetType().GetField(field.Field, BindingFlags.Instance | BindingFlags.NonPublic)!.SetValue(target, field.Value);
 }
