@@ -99,6 +99,14 @@ public class DataLayerTests : IClassFixture<UserDataFolder>, IDisposable
         Assert.True(all.HasUnexportedSettings(false));
     }
 
+    [Fact]
+    public void PrinterSettingsCloneKeepsMarginCompensation()
+    {
+        var printer = PrinterSettings.Default;
+        printer.CompensateForMargins = true;
+        Assert.True(printer.Clone().CompensateForMargins);
+    }
+
     [Theory]
     [InlineData(FileFormatType.Tiff, true, true)]
     [InlineData(FileFormatType.Tiff, false, false)]

@@ -12,6 +12,7 @@ using Scan.PropertyInterface.PropertyTypes;
 using Scan.Settings;
 using Scan.State;
 using TELSALIA.Logic.TaskWrapper;
+using TELSALIA.Logic.TaskWrapper.Filter;
 using TELSALIA.Logic.TaskWrapper.ImageTransfer;
 using TELSALIA.Logic.TaskWrapper.TaskEngine;
 
@@ -38,6 +39,27 @@ public class ScannerTests : IClassFixture<UserDataFolder>, IDisposable
         Assert.True(File.Exists(scanned.Path));
         Assert.Equal(new Size(400, 300), state.Data.GetDataSize());
         Assert.False(state.History.HasUndo);
+    }
+
+    [Fact]
+    public void PlainThresholdTakesTheThresholdLevel()
+    {
+        var settings = TaskSettings.Default;
+        settings.ImageType = ImageType.BwThreshold;
+        settings.Levels.BwThreshold = 200;
+        var options = new FilterColorDepthOptions();
+
+        settings.FillColorDepthOptions(TemporarySettings.Default, false, ref options);
+        Assert.Equal(200, options.bwThresholdOptions.threshold);
+    }
+
+    [Fact]
+    public async Task AFailedPaletteDetectionFailsTheDetection()
+    {
+        using var state = await DemoState.Start(root);
+        state.Settings.Current.Task.ImageType = ImageType.ColorIndexed;
+
+        Assert.False((await new TransferHandler(state).Detect()).IsOK());
     }
 
     [Fact]

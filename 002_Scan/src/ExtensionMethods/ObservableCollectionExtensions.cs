@@ -80,7 +80,7 @@ public static class ObservableCollectionExtensions
                 if (val1 == null || val2 == null)
                     return false;
                 //various values
-                if (!val1.Text.Equals(val2.Text, StringComparison.Ordinal))
+                if (!val1.Text.Equals(val2.Text, StringComparison.Ordinal) || !EqualityComparer<T>.Default.Equals(val1.Value, val2.Value))
                     return false;
             }
         }
@@ -111,7 +111,7 @@ public static class ObservableCollectionExtensions
                 if (val1 == null || val2 == null)
                     return false;
                 //various values
-                if (!val1.Text.Equals(val2.Text, StringComparison.Ordinal))
+                if (!val1.Text.Equals(val2.Text, StringComparison.Ordinal) || !EqualityComparer<T>.Default.Equals(val1.Value, val2.Value))
                     return false;
             }
         }

@@ -189,10 +189,11 @@ namespace Scan.PropertyInterface
 
                 updated |= bidirPaperSourceNameUpdated || bidirPaperSourceMediaUpdated || bidirPaperSourceWidthUpdated;
 
-                var printers = await Printer.GetEnumeration().ConfigureAwait(true);
-                var driverNmaes = await DriverName.GetEnumeration().ConfigureAwait(true);
+                var names = await BidirPaperSourceName.GetEnumeration().ConfigureAwait(true);
+                var medias = await BidirPaperSourceMedia.GetEnumeration().ConfigureAwait(true);
+                var widths = await BidirPaperSourceWidth.GetEnumeration().ConfigureAwait(true);
 
-                if (printers.Hardcoded.Count == driverNmaes.Hardcoded.Count)
+                if (names.Hardcoded.Count == medias.Hardcoded.Count && names.Hardcoded.Count == widths.Hardcoded.Count)
                 {
                     break;
                 }
@@ -236,7 +237,7 @@ namespace Scan.PropertyInterface
                 case UnitType.cm:
                     // Convert the value from inch to cm
                     width = (float)UnitsHelper.ChangeUnits((float)width, UnitType.inch, UnitType.cm);
-                    widthUnitStr = $"{width:F2} {Properties.Resources.UnitType_mm}";
+                    widthUnitStr = $"{width:F2} {Properties.Resources.UnitType_cm}";
                     break;
                 case UnitType.inch:
                     widthUnitStr = $"{width:F2} {Properties.Resources.UnitType_inch}";

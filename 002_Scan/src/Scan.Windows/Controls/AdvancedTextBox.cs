@@ -10,7 +10,7 @@ namespace Scan.Controls
         private readonly DispatcherTimer timer = new DispatcherTimer();
 
         private static readonly TimeSpan DefaultTimeout = TimeSpan.FromSeconds(2);
-        public static readonly DependencyProperty TimeoutProperty = DependencyProperty.Register(nameof(Timeout), typeof(TimeSpan), typeof(AdvancedComboBox), new PropertyMetadata(DefaultTimeout));
+        public static readonly DependencyProperty TimeoutProperty = DependencyProperty.Register(nameof(Timeout), typeof(TimeSpan), typeof(AdvancedTextBox), new PropertyMetadata(DefaultTimeout, (d, e) => ((AdvancedTextBox)d).timer.Interval = (TimeSpan)e.NewValue));
 
         public AdvancedTextBox()
         {

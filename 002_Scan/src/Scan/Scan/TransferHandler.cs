@@ -466,7 +466,7 @@ public class TransferHandler
                 .ToList();
         }
 
-        return CtxResult.OK;
+        return result;
     }
 
     #endregion

@@ -485,7 +485,15 @@ namespace Scan.Windows
             var tableMoveType = neutralTablePosition.ToTableMoveType();
             await this.state.Scanner.MoveTable(tableMoveType, 0).ConfigureAwait(true);
 
+            this.DialogResult = this.IsSuccess;
             this.Close();
+        }
+
+        protected override void OnClosed(EventArgs e)
+        {
+            this.checkLampLeverPositionsTimer.Stop();
+            this.rotateFakeResultTimer.Stop();
+            base.OnClosed(e);
         }
     }
 }

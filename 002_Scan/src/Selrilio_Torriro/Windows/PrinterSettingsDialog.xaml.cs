@@ -664,6 +664,9 @@ namespace Scan.Windows
 
     private void HandleClose( bool success )
     {
+      bidirTimer.Stop();
+      bidirTimer.Tick -= BidirTimer_Tick;
+
       state.Settings.Printer.Serialize();
 
       if ( CLCCheckBox.IsChecked.GetValueOrDefault() )

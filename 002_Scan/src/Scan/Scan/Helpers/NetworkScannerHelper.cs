@@ -29,7 +29,7 @@ namespace Scan.Helpers
                 catch (Exception ex)
                 {
                     CtxLog.Log.LogException(ex);
-                    Thread.Sleep(3000);
+                    await Task.WhenAny(Task.Delay(3000, cancellationToken)).ConfigureAwait(true);
                 }
             }
 

@@ -56,7 +56,7 @@ public partial class SmtpSettingsDialog
 
     private SmtpSettings GetSettings()
     {
-        int port = int.TryParse(PortTextBox.Text, out int parsedPort) ? parsedPort : 22;
+        int port = int.TryParse(PortTextBox.Text, out int parsedPort) ? parsedPort : SettingsHelper.SmtpPortDefault;
         SmtpSettings settings = new()
         {
             FromAddress = FromTextBox.Text,

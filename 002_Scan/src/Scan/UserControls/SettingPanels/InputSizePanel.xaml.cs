@@ -154,7 +154,8 @@ public partial class InputSizePanel : UserControl, IUpdatingPanel
 			InputComboBox.SelectedValue = (int)SpecialEntry.Auto;
 			return;
 		}
-		if (!current.AutoLength && !current.AutoWidth && current.Width.DistanceEquals1200(State.Scanner.MaxWidth) && current.Length.DistanceEquals1200(State.Scanner.MaxLength))
+		if (!current.AutoLength && !current.AutoWidth && current.Width.DistanceEquals1200(State.Scanner.MaxWidth)
+			&& current.Length.DistanceEquals1200(State.Scanner.MechanicalType.IsFeedScanner() ? 2 * State.Scanner.MaxWidth : State.Scanner.MaxLength))
 		{
 			InputComboBox.SelectedValue = (int)SpecialEntry.Full;
 			return;

@@ -149,6 +149,7 @@ public static class TaskSettingsExtensions
         options.bwType = BwType.Threshold;
 
         options.bwThresholdOptions.errorDiffusion = BwErrorDiffusionType.NoDiffusion;
+        settings.Levels.FillBwLevelThreshold(settings.ImageType, ref options);
         break;
 
       default:

@@ -25,9 +25,11 @@ public static class TorriroSystemDataModelExtensions
     {
         var cpuNames = new List<string>();
         using var searcher = new ManagementObjectSearcher("root\\CIMV2", "SELECT * FROM Win32_Processor");
-        foreach (var mo in searcher.Get().Cast<ManagementObject>())
+        using var results = searcher.Get();
+        foreach (var mo in results.Cast<ManagementObject>())
         {
-            cpuNames.Add(mo["Name"].ToString() ?? "");
+            using (mo)
+                cpuNames.Add(mo["Name"].ToString() ?? "");
         }
 
         return string.Join(";", cpuNames);
@@ -37,9 +39,11 @@ public static class TorriroSystemDataModelExtensions
     {
         long totalCapacity = 0;
         using var searcher = new ManagementObjectSearcher("root\\CIMV2", "SELECT Capacity FROM Win32_PhysicalMemory");
-        foreach (var mo in searcher.Get().Cast<ManagementObject>())
+        using var results = searcher.Get();
+        foreach (var mo in results.Cast<ManagementObject>())
         {
-            totalCapacity += Convert.ToInt64(mo.Properties["Capacity"].Value, Culture.UICulture); // Čita u bajtovima
+            using (mo)
+                totalCapacity += Convert.ToInt64(mo.Properties["Capacity"].Value, Culture.UICulture); // Čita u bajtovima
         }
 
         float totalGB = totalCapacity / (1024f * 1024 * 1024);

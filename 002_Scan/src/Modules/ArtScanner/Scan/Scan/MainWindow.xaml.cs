@@ -68,7 +68,7 @@ namespace Scan
             GC.SuppressFinalize(this);
         }
 
-        protected override void OnClosing(CancelEventArgs e)
+        protected override async void OnClosing(CancelEventArgs e)
         {
             // ShutdownHelper already handled unsaved changes
             if (ShutdownHelper.IsClosingProgram)
@@ -76,13 +76,12 @@ namespace Scan
                 return;
             }
 
-            if (HandleUnsavedChanges(UnsavedChangesDialogType.CloseProgram).Result)
+            // Saving needs this thread: keep the window open until the changes are handled, then close the program
+            e.Cancel = true;
+            if (await HandleUnsavedChanges(UnsavedChangesDialogType.CloseProgram).ConfigureAwait(true))
             {
                 base.OnClosing(e);
-            }
-            else
-            {
-                e.Cancel = true;
+                ShutdownHelper.CloseProgramNoScanner();
             }
         }
 

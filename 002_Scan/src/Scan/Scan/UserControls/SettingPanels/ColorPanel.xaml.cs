@@ -110,9 +110,18 @@ namespace Scan.UserControls.SettingPanels
 
                 if (initializedState == InitializedState.Working)
                 {
-                    await UpdateScannerProfiles(State.Task, State.Scanner.Family).ConfigureAwait(true);
+                    try
+                    {
+                        await UpdateScannerProfiles(State.Task, State.Scanner.Family).ConfigureAwait(true);
 
-                    initializedState = InitializedState.Yes;
+                        initializedState = InitializedState.Yes;
+                    }
+                    catch (Exception ex)
+                    {
+                        // Load the list again at the next update
+                        Log.LogException(ex);
+                        initializedState = InitializedState.No;
+                    }
                 }
             }
 
@@ -169,7 +178,7 @@ namespace Scan.UserControls.SettingPanels
             {
                 ScannerProfileComboBox.SelectedValue = currentColor.ScannerProfile;
             }
-            else if (scannerList.Count >= 0)
+            else if (scannerList.Count > 0)
             {
                 ScannerProfileComboBox.SelectedIndex = 0;
             }

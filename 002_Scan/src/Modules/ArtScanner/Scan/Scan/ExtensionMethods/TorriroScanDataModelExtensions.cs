@@ -256,7 +256,7 @@ public static class TorriroScanDataModelExtensions
         data.PrinterOutput = settings.MediaSelection switch
         {
             MediaSelectionMethod.Source => settings.PaperSource,
-            MediaSelectionMethod.Media => settings.MediaSelection.ToString(),
+            MediaSelectionMethod.Media => settings.MediaType,
             MediaSelectionMethod.None => "",
             _ => ""
         };

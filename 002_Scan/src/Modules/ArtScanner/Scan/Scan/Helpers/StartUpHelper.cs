@@ -30,6 +30,7 @@ public static class StartUpHelper
         if (!await ScannerSearchDialog.ShowIfNeeded(owner, state, demo).ConfigureAwait(true))
         {
             await ShutdownHelper.CloseProgram(state.Scanner).ConfigureAwait(true);
+            return;
         }
 
         ConnectionWarningDialog.ShowIfNeeded(owner, state.Scanner);

@@ -66,7 +66,8 @@ namespace Scan.Windows {
     }
 
     public static bool Show(Window owner, SharedState state, TransferHandler transferHandler) {
-      var success = new CLCWizardDialog(state, transferHandler) { Owner = owner }.ShowDialogWithDisabledMainWindow();
+      using var dialog = new CLCWizardDialog(state, transferHandler) { Owner = owner };
+      var success = dialog.ShowDialogWithDisabledMainWindow();
       return success.GetValueOrDefault(false);
     }
 
@@ -204,11 +205,6 @@ namespace Scan.Windows {
 
     private async void CancelButton_Click(object sender, RoutedEventArgs e) {
       Log.WriteLine(Log.Level.Info, $"{nameof(dialogState)}: {dialogState}");
-      if (dialogState == DialogState.Scanning) {
-        Log.WriteLine(Log.Level.Error, $"Invalid state: {dialogState}");
-        return;
-      }
-
       cancel = true;
       switch (dialogState) {
         case DialogState.PrintSheet:

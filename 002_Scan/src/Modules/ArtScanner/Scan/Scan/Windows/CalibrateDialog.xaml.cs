@@ -386,6 +386,7 @@ namespace Scan.Windows {
                     calibrateState = CalibrateState.Done;
                     break;
                 case CalibrateState.MovingTableBeforeLoad:
+                case CalibrateState.MovingTableAfterUnload:
                     moveTableCancellationTokenSource.Cancel();
                     break;
                 case CalibrateState.Calibrating:
@@ -480,6 +481,7 @@ namespace Scan.Windows {
             apiSetup = ART_CALIBRATE_API_SETUP.Default;
             secondsRemains = 0;
             secondsRemainsMax = 0;
+            moveTableCancellationTokenSource.Dispose();
             moveTableCancellationTokenSource = new CancellationTokenSource();
             cancel = false;
             errorTexts.Clear();

@@ -65,7 +65,7 @@ namespace Scan.Windows
 
         private void UpdateSave()
         {
-            if (unchanged)
+            if (unchanged || PresetNameTextBox.Text.Length == 0)
             {
                 PresetNameTextBox.Foreground = presetNameTextBoxForegroundBrush;
                 WarningTextBlock.Foreground = warningTextBlockForegroundBrush;

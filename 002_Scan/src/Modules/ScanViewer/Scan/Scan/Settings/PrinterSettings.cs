@@ -46,6 +46,7 @@ namespace Scan.Settings
             MediaType = MediaType,
             Copies = Copies,
             Quality = Quality,
+            CompensateForMargins = CompensateForMargins,
             CLC = CLC,
             CLCBalance = CLCBalance
         };

@@ -25,6 +25,7 @@ namespace Scan.Settings
         public TemporarySettings Clone() => new()
         {
             Palette = Palette.ToList(),
+            OpenedFile = OpenedFile.Clone(),
             CurrentFile = CurrentFile.Clone(),
             Email = Email.Clone(),
             CurrentScanMetaData = CurrentScanMetaData

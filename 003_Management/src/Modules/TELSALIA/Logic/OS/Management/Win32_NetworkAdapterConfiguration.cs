@@ -351,10 +351,10 @@ namespace TELSALIA.Logic.OS.Management
     {
         public static List<NetworkAdapterConfiguration> GetList()
         {
-            ManagementClass managementClass = new ManagementClass($"Win32_{nameof(NetworkAdapterConfiguration)}");
+            using ManagementClass managementClass = new ManagementClass($"Win32_{nameof(NetworkAdapterConfiguration)}");
+            using ManagementObjectCollection instances = managementClass.GetInstances();
 
-            return managementClass
-                .GetInstances()
+            return instances
                 .AsParallel()
                 .Cast<ManagementObject>()
                 .Select(x => { return new NetworkAdapterConfiguration(x); })
@@ -418,11 +418,13 @@ namespace TELSALIA.Logic.OS.Management
 
             Parallel.Invoke(() =>
             {
-                element.Load(new ManagementObject((string)mo["Element"]));
+                using ManagementObject elementObject = new ManagementObject((string)mo["Element"]);
+                element.Load(elementObject);
 
             }, () =>
             {
-                setting.Load(new ManagementObject((string)mo["Setting"]));
+                using ManagementObject settingObject = new ManagementObject((string)mo["Setting"]);
+                setting.Load(settingObject);
             });
 
             Element = element;
@@ -444,10 +446,10 @@ namespace TELSALIA.Logic.OS.Management
     {
         public static List<NetworkAdapterSetting> GetList()
         {
-            ManagementClass managementClass = new ManagementClass($"Win32_{nameof(NetworkAdapterSetting)}");
+            using ManagementClass managementClass = new ManagementClass($"Win32_{nameof(NetworkAdapterSetting)}");
+            using ManagementObjectCollection instances = managementClass.GetInstances();
 
-            return managementClass
-                .GetInstances()
+            return instances
                 .AsParallel()
                 .Cast<ManagementObject>()
                 .Select(x => { return new NetworkAdapterSetting(x); })

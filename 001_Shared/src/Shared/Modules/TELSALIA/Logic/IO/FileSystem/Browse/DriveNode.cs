@@ -105,17 +105,25 @@ namespace TELSALIA.Logic.IO.FileSystem.Browse
 			if (IsExternalDriveDictionary.TryGetValue(driveLetter, out var isExternal))
 				return isExternal;
 
-			foreach (ManagementObject mo in new ManagementObjectSearcher("select DeviceID, MediaType,InterfaceType from Win32_DiskDrive").Get())
+			using var driveSearcher = new ManagementObjectSearcher("select DeviceID, MediaType,InterfaceType from Win32_DiskDrive");
+			using var drives = driveSearcher.Get();
+			foreach (ManagementObject mo in drives)
 			{
-				foreach (ManagementObject partition in new ManagementObjectSearcher($"associators of {{Win32_DiskDrive.DeviceID='{mo["DeviceID"]}'}} where AssocClass = Win32_DiskDriveToDiskPartition").Get())
+				using var partitionSearcher = new ManagementObjectSearcher($"associators of {{Win32_DiskDrive.DeviceID='{mo["DeviceID"]}'}} where AssocClass = Win32_DiskDriveToDiskPartition");
+				using var partitions = partitionSearcher.Get();
+				foreach (ManagementObject partition in partitions)
 				{
 					if (partition != null)
 					{
-						foreach (ManagementObject logicalDisk in new ManagementObjectSearcher($"associators of {{Win32_DiskPartition.DeviceID='{partition["DeviceID"]}'}} where AssocClass= Win32_LogicalDiskToPartition").Get())
+						using var logicalDiskSearcher = new ManagementObjectSearcher($"associators of {{Win32_DiskPartition.DeviceID='{partition["DeviceID"]}'}} where AssocClass= Win32_LogicalDiskToPartition");
+						using var logicalDisks = logicalDiskSearcher.Get();
+						foreach (ManagementObject logicalDisk in logicalDisks)
 						{
 							if (logicalDisk != null)
 							{
-								var disks = new ManagementObjectSearcher($"select DeviceID from Win32_LogicalDisk where Name='{logicalDisk["Name"]}'").Get().GetEnumerator();
+								using var diskSearcher = new ManagementObjectSearcher($"select DeviceID from Win32_LogicalDisk where Name='{logicalDisk["Name"]}'");
+								using var diskCollection = diskSearcher.Get();
+								using var disks = diskCollection.GetEnumerator();
 								disks.MoveNext();
 								var disk = (ManagementObject)disks.Current;
 								if (driveLetter == disk["DeviceID"].ToString().ToLower()[0])
