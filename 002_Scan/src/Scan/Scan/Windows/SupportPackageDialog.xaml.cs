@@ -61,7 +61,7 @@ public partial class SupportPackageDialog : IDisposable
             return false;
         }
 
-        var dialog = new SupportPackageDialog(state, isRD)
+        using var dialog = new SupportPackageDialog(state, isRD)
         {
             Owner = owner,
         };
