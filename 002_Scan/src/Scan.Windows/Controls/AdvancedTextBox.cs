@@ -21,11 +21,7 @@ namespace Scan.Controls
         public TimeSpan Timeout
         {
             get => (TimeSpan)GetValue(TimeoutProperty);
-            set
-            {
-                SetValue(TimeoutProperty, value);
-                timer.Interval = value;
-            }
+            set => SetValue(TimeoutProperty, value);
         }
 
         private void Timer_Tick(object sender, EventArgs e)

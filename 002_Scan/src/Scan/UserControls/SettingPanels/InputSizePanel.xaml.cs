@@ -154,8 +154,7 @@ public partial class InputSizePanel : UserControl, IUpdatingPanel
 			InputComboBox.SelectedValue = (int)SpecialEntry.Auto;
 			return;
 		}
-		if (!current.AutoLength && !current.AutoWidth && current.Width.DistanceEquals1200(State.Scanner.MaxWidth)
-			&& current.Length.DistanceEquals1200(State.Scanner.MechanicalType.IsFeedScanner() ? 2 * State.Scanner.MaxWidth : State.Scanner.MaxLength))
+		if (!current.AutoLength && !current.AutoWidth && current.Width.DistanceEquals1200(State.Scanner.MaxWidth) && current.Length.DistanceEquals1200(FullLength))
 		{
 			InputComboBox.SelectedValue = (int)SpecialEntry.Full;
 			return;
@@ -235,6 +234,9 @@ public partial class InputSizePanel : UserControl, IUpdatingPanel
 		}
 	}
 
+	// Length of Full size: twice the width on a feed scanner
+	private int FullLength => State.Scanner.MechanicalType.IsFeedScanner() ? 2 * State.Scanner.MaxWidth : State.Scanner.MaxLength;
+
 	private void OnFullSizeSelected(InputSizeSettings current)
 	{
 		if (State == null)
@@ -242,7 +244,7 @@ public partial class InputSizePanel : UserControl, IUpdatingPanel
 			return;
 		}
 
-		int maxWidth = State.Scanner.MechanicalType.IsFeedScanner() ? 2 * State.Scanner.MaxWidth : State.Scanner.MaxLength;
+		int maxWidth = FullLength;
 
 		if (!current.AutoWidth && !current.AutoLength && current.Width.DistanceEquals1200(State.Scanner.MaxWidth) && current.Length.DistanceEquals1200(maxWidth))
 		{
