@@ -375,17 +375,17 @@ namespace TELSALIA.Logic.OS.Management
         // https://ss64.com/nt/netsh-interface-ip.html
         private static void ShellSet(uint interfaceIndex, bool dhcp, string ipAddress, string subnetMask, string gateway, string dns)
         {
-            string cmd1 = $"netsh interface ip set address name={interfaceIndex}";
-            string cmd2 = $"netsh interface ip set dns name={interfaceIndex}";
+            string setAddressCommand = $"netsh interface ip set address name={interfaceIndex}";
+            string setDnsCommand = $"netsh interface ip set dns name={interfaceIndex}";
 
             int res;
 
             if (dhcp)
             {
-                res = CommandLine.Run($@"{cmd1} dhcp");
+                res = CommandLine.Run($@"{setAddressCommand} dhcp");
                 Log.WriteLine(Log.Level.Info, $"Return: {res}");
 
-                res = CommandLine.Run($@"{cmd2} dhcp");
+                res = CommandLine.Run($@"{setDnsCommand} dhcp");
                 Log.WriteLine(Log.Level.Info, $"Return: {res}");
             }
             else
@@ -396,11 +396,11 @@ namespace TELSALIA.Logic.OS.Management
                     return;
                 }
 
-                res = CommandLine.Run($@"{cmd1} static {ipAddress} {subnetMask} {gateway} 1");
+                res = CommandLine.Run($@"{setAddressCommand} static {ipAddress} {subnetMask} {gateway} 1");
                 Log.WriteLine(Log.Level.Info, $"Return: {res}");
 
                 // This is used to set the DNS server after adapter set to static "address".
-                res = CommandLine.Run($@"{cmd2} static {dns}");
+                res = CommandLine.Run($@"{setDnsCommand} static {dns}");
                 Log.WriteLine(Log.Level.Info, $"Return: {res}");
             }
         }
