@@ -426,12 +426,12 @@ namespace TELSALIA.Logic.IO.FileSystem
 			return task.Wait(timeout) && task.Result;
 		}
 
-		public static bool FileExists(string presetFilename)
+		public static bool FileExists(string fullFileName)
         {
-			if (string.IsNullOrWhiteSpace(presetFilename))
+			if (string.IsNullOrWhiteSpace(fullFileName))
 				return false;
 
-			return File.Exists(presetFilename);
+			return File.Exists(fullFileName);
 		}
 
 
