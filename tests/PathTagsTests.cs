@@ -13,7 +13,7 @@ public class PathTagsTests : IDisposable
     public void TagsAreReplacedAndTheCounterSkipsExistingFiles()
     {
         Assert.Equal("<yyyy>", PathTagType.Year.Text());
-        Assert.Equal("<USER>", PathTagType.PCUser.Text());
+        Assert.Equal("<USER>", PathTagType.User.Text());
 
         File.WriteAllText(Path.Combine(root, $"scan_{DateTime.Now:yyyy}_001.tif"), "");
         var names = PathTags.FormatString(Path.Combine(root, "scan_<yyyy>_<001>.tif"), 2).ToList();

@@ -140,15 +140,15 @@ public partial class InsertFieldDialog
     void UpdateDate()
     {
         DateEntries.SetRange([
-            CreateStringEntry(PathTagType.Date1),
-            CreateStringEntry(PathTagType.Date2),
-            CreateStringEntry(PathTagType.Date3),
-            CreateStringEntry(PathTagType.Date4),
-            CreateStringEntry(PathTagType.Date5),
-            CreateStringEntry(PathTagType.Date6),
-            CreateStringEntry(PathTagType.Date7),
-            CreateStringEntry(PathTagType.Date8),
-            CreateStringEntry(PathTagType.Date9),
+            CreateStringEntry(PathTagType.Date),
+            CreateStringEntry(PathTagType.YearWithoutCentury),
+            CreateStringEntry(PathTagType.Year),
+            CreateStringEntry(PathTagType.MonthNumeric),
+            CreateStringEntry(PathTagType.MonthAbbreviated),
+            CreateStringEntry(PathTagType.MonthFull),
+            CreateStringEntry(PathTagType.DayNumeric),
+            CreateStringEntry(PathTagType.DayAbbreviated),
+            CreateStringEntry(PathTagType.DayFull),
         ]);
         DateComboBox.SelectedIndex = 0;
     }
@@ -156,11 +156,11 @@ public partial class InsertFieldDialog
     void UpdateTime()
     {
         TimeEntries.SetRange([
-            CreateStringEntry(PathTagType.Time1),
-            CreateStringEntry(PathTagType.Time2),
-            CreateStringEntry(PathTagType.Time3),
-            CreateStringEntry(PathTagType.Time4),
-            CreateStringEntry(PathTagType.Time5),
+            CreateStringEntry(PathTagType.Time),
+            CreateStringEntry(PathTagType.Hour24),
+            CreateStringEntry(PathTagType.Hour12),
+            CreateStringEntry(PathTagType.Minute),
+            CreateStringEntry(PathTagType.Second),
         ]);
         TimeComboBox.SelectedIndex = 0;
     }
@@ -168,9 +168,9 @@ public partial class InsertFieldDialog
     void UpdatePc()
     {
         PcEntries.SetRange([
-            CreateStringEntry(PathTagType.PC1Name),
-            CreateStringEntry(PathTagType.PC2Name),
-            CreateStringEntry(PathTagType.PCUser),
+            CreateStringEntry(PathTagType.Machine),
+            CreateStringEntry(PathTagType.Domain),
+            CreateStringEntry(PathTagType.User),
         ]);
         PcComboBox.SelectedIndex = 0;
     }

@@ -11,11 +11,6 @@ namespace TELSALIA.Logic.IO.FileSystem
 	{
 		Date, Time, YearWithoutCentury, Year, MonthNumeric, MonthAbbreviated, MonthFull, DayNumeric, DayAbbreviated, DayFull,
 		Hour24, Hour12, Minute, Second, User, Domain, Machine, MyPictures,
-
-		Date1 = Date, Date2 = YearWithoutCentury, Date3 = Year, Date4 = MonthNumeric, Date5 = MonthAbbreviated,
-		Date6 = MonthFull, Date7 = DayNumeric, Date8 = DayAbbreviated, Date9 = DayFull,
-		Time1 = Time, Time2 = Hour24, Time3 = Hour12, Time4 = Minute, Time5 = Second,
-		PC1Name = Machine, PC2Name = Domain, PCUser = User,
 	}
 
 	public enum PathTagsError { Unknown, MultipleAutoCount, AutoCountInDirectory, EmptyTag, UnknownTag, AutoCountLimitReached, NoAutoCount }
@@ -47,7 +42,7 @@ namespace TELSALIA.Logic.IO.FileSystem
 			// Separators that are legal in a file name: <DATE> and <TIME> make no folders and no ':'
 			var format = (DateTimeFormatInfo)CultureInfo.CurrentCulture.DateTimeFormat.Clone();
 			format.DateSeparator = format.TimeSeparator = "-";
-			foreach (var pathTag in Enum.GetValues<PathTagType>().Distinct())
+			foreach (var pathTag in Enum.GetValues<PathTagType>())
 				text = pathTag.Replace(text, false, now, format);
 
 			var counters = PathCounterTag.Find(text);
