@@ -17,8 +17,6 @@ namespace CtxLog
         public enum Level
         {
             Always, Error, Warning, Notice, Info, Normal, Torriro, Debug, Detail, Trace, Verbose,
-            ERROR = Error, error = Error, WARN = Warning, Warn = Warning, INFO = Info, DIAG = Detail, DETAIL = Detail, DEBUG = Debug,
-            _0_3_Log = Info,
         }
 
         public static Level TraceLevel { get; set; } = Level.Normal;

@@ -44,7 +44,7 @@ namespace Scan
                 case UnsavedChangesDialogType.CloseProgram:
                     return ShowCloseProgram(state);
                 default:
-                    Log.WriteLine(Log.Level.DIAG, $"Unhandled dialog type: {dialogType}");
+                    Log.WriteLine(Log.Level.Detail, $"Unhandled dialog type: {dialogType}");
                     return UnsavedChangesDialogResult.Cancel;
             }
         }
@@ -91,7 +91,7 @@ namespace Scan
                 return UnsavedChangesDialogResult.Proceed;
             }
 
-            Log.WriteLine(Log.Level.INFO, $"Save needed, called from {memberName}");
+            Log.WriteLine(Log.Level.Info, $"Save needed, called from {memberName}");
 
             StyledMessageBox.OneTimeButtonTexts = new CustomButtonTexts() { Yes = saveAndProceedButtonText, No = proceedButtonText };
 
@@ -112,7 +112,7 @@ namespace Scan
                     // Cancel = Cancel the action
                     return UnsavedChangesDialogResult.Cancel;
                 default:
-                    Log.WriteLine(Log.Level.DIAG, $"Unhandled result: {result}");
+                    Log.WriteLine(Log.Level.Detail, $"Unhandled result: {result}");
                     return UnsavedChangesDialogResult.Cancel;
             }
         }

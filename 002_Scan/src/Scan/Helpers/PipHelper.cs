@@ -17,7 +17,7 @@ namespace Scan.Helpers
             {
                 string uri = ApplicationIni.CobraUri;
                 uri = string.IsNullOrWhiteSpace(uri) ? "http://activation.example/" : uri;
-                CtxLog.Log.WriteLine(CtxLog.Log.Level._0_3_Log, "uri: " + uri);
+                CtxLog.Log.WriteLine(CtxLog.Log.Level.Info, "uri: " + uri);
                 return uri;
             }
         }

@@ -50,14 +50,14 @@ namespace Scan.Helpers
         {
             if (!await task.IsPropertySupported(key).ConfigureAwait(true))
             {
-                CtxLog.Log.WriteLine(CtxLog.Log.Level.Warn, "Property not supported: " + key);
+                CtxLog.Log.WriteLine(CtxLog.Log.Level.Warning, "Property not supported: " + key);
                 return false;
             }
 
             var infoResult = await task.GetPropertyInfo(key).ConfigureAwait(true);
             if (!infoResult.Result.IsOK())
             {
-                CtxLog.Log.WriteLine(CtxLog.Log.Level.Warn, "Error getting property: " + key);
+                CtxLog.Log.WriteLine(CtxLog.Log.Level.Warning, "Error getting property: " + key);
                 infoResult.Result.HandleErrorAsync(task, guiContext);
                 return false;
             }
@@ -70,7 +70,7 @@ namespace Scan.Helpers
             CtxResult result = await task.SetPropertyValue<object>(key, val).ConfigureAwait(true);
             if (!result.IsOK())
             {
-                CtxLog.Log.WriteLine(CtxLog.Log.Level.Warn, $"Error setting: {key} = {val}");
+                CtxLog.Log.WriteLine(CtxLog.Log.Level.Warning, $"Error setting: {key} = {val}");
                 result.HandleErrorAsync(task, guiContext);
             }
         }
@@ -80,7 +80,7 @@ namespace Scan.Helpers
             var valueResult = await task.GetPropertyValue<object>(key).ConfigureAwait(true);
             if (!valueResult.Result.IsOK())
             {
-                CtxLog.Log.WriteLine(CtxLog.Log.Level.Warn, "Error getting property: " + key);
+                CtxLog.Log.WriteLine(CtxLog.Log.Level.Warning, "Error getting property: " + key);
                 valueResult.Result.HandleErrorAsync(task, guiContext);
                 return null;
             }

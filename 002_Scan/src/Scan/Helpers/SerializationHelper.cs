@@ -25,7 +25,7 @@ namespace Scan.Helpers
             }
             catch (Exception e)
             {
-                Log.WriteLine(Log.Level.error, "Error writing");
+                Log.WriteLine(Log.Level.Error, "Error writing");
                 Log.LogException(e);
             }
             return "";
@@ -72,7 +72,7 @@ namespace Scan.Helpers
             }
             catch (Exception e)
             {
-                Log.WriteLine(Log.Level.error, "Error writing: " + path);
+                Log.WriteLine(Log.Level.Error, "Error writing: " + path);
                 Log.LogException(e);
             }
         }
@@ -104,7 +104,7 @@ namespace Scan.Helpers
             }
             catch (Exception e)
             {
-                Log.WriteLine(Log.Level.error, "Error reading: " + path);
+                Log.WriteLine(Log.Level.Error, "Error reading: " + path);
                 Log.LogException(e);
             }
             return default(T);

@@ -51,7 +51,7 @@ namespace Scan.Windows
                     CancelButton.Visibility = Visibility.Collapsed;
                     break;
                 default:
-                    CtxLog.Log.WriteLine(CtxLog.Log.Level.ERROR, $"Unknown buttons: {button}");
+                    CtxLog.Log.WriteLine(CtxLog.Log.Level.Error, $"Unknown buttons: {button}");
                     goto case MessageBoxButton.OK;
             }
         }
@@ -75,7 +75,7 @@ namespace Scan.Windows
                 case MessageBoxResult.None:
                     break;
                 default:
-                    CtxLog.Log.WriteLine(CtxLog.Log.Level.ERROR, $"Unknown buttons: {button}");
+                    CtxLog.Log.WriteLine(CtxLog.Log.Level.Error, $"Unknown buttons: {button}");
                     break;
             }
         }
@@ -148,7 +148,7 @@ namespace Scan.Windows
                     Result = MessageBoxResult.No;
                     break;
                 default:
-                    CtxLog.Log.WriteLine(CtxLog.Log.Level.ERROR, $"Unknown buttons: {button}");
+                    CtxLog.Log.WriteLine(CtxLog.Log.Level.Error, $"Unknown buttons: {button}");
                     Result = MessageBoxResult.Cancel;
                     break;
             }

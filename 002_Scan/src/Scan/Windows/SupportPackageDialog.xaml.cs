@@ -93,7 +93,7 @@ public partial class SupportPackageDialog : IDisposable
     {
         if (logState)
         {
-            CtxLog.Log.WriteLine(CtxLog.Log.Level.DETAIL, $"dialogState: {dialogState}");
+            CtxLog.Log.WriteLine(CtxLog.Log.Level.Detail, $"dialogState: {dialogState}");
         }
 
         CalibrationPlatePositionImage.Visibility = Visibility.Hidden;
@@ -143,7 +143,7 @@ public partial class SupportPackageDialog : IDisposable
                 CloseButton.SetButtonState(ButtonState.Primary);
                 break;
             default:
-                CtxLog.Log.WriteLine(CtxLog.Log.Level.ERROR, $"Unknown state: {dialogState}");
+                CtxLog.Log.WriteLine(CtxLog.Log.Level.Error, $"Unknown state: {dialogState}");
                 break;
         }
     }
@@ -257,14 +257,14 @@ public partial class SupportPackageDialog : IDisposable
 
     private async Task CreateScannerFiles(string outputPath)
     {
-        CtxLog.Log.WriteLine(CtxLog.Log.Level.DETAIL, "outputPath: " + outputPath);
+        CtxLog.Log.WriteLine(CtxLog.Log.Level.Detail, "outputPath: " + outputPath);
         apiSetup = ART_CALIBRATE_API_GENERATE_SERVICE_FILES_SETUP.Default;
         apiSetup.iniPath = "";
         apiSetup.logPath = outputPath;
         apiSetup.scanner = state.Scanner.CurrentScannerHandle;
         var result = await Task.Run(()
             => NativeMethods.GenerateServiceFiles(ref apiSetup)).ConfigureAwait(true);
-        CtxLog.Log.WriteLine(CtxLog.Log.Level.DETAIL, $"result: {result}");
+        CtxLog.Log.WriteLine(CtxLog.Log.Level.Detail, $"result: {result}");
     }
 
     private async Task ExportPackage()

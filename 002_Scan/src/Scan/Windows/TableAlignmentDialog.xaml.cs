@@ -175,7 +175,7 @@ namespace Scan.Windows
                     this.LeftDownDistanceLabel.Text = leftDistanceText;
                     break;
                 default:
-                    Log.WriteLine(Log.Level.error, $"Invalid rightArrow: {leftArrow}");
+                    Log.WriteLine(Log.Level.Error, $"Invalid rightArrow: {leftArrow}");
                     goto case ArrowDirection.Off;
             }
 
@@ -195,7 +195,7 @@ namespace Scan.Windows
                     this.RightDownDistanceLabel.Text = rightDistanceText;
                     break;
                 default:
-                    Log.WriteLine(Log.Level.error, $"Invalid rightArrow: {rightArrow}");
+                    Log.WriteLine(Log.Level.Error, $"Invalid rightArrow: {rightArrow}");
                     goto case ArrowDirection.Off;
             }
         }
@@ -282,7 +282,7 @@ namespace Scan.Windows
 
                     break;
                 default:
-                    Log.WriteLine(Log.Level.error, $"Unknown state: {this.dialogState}");
+                    Log.WriteLine(Log.Level.Error, $"Unknown state: {this.dialogState}");
                     break;
             }
         }
@@ -358,7 +358,7 @@ namespace Scan.Windows
             var result = await NativeMethods.TableAlignment(this.state.Scanner, taSetup).ConfigureAwait(true);
             if (result.Error != 0)
             {
-                Log.WriteLine(Log.Level.error, $"error: {result.Error}");
+                Log.WriteLine(Log.Level.Error, $"error: {result.Error}");
             }
             if (this.state.Scanner.IsDemoScanner)
             {
@@ -472,7 +472,7 @@ namespace Scan.Windows
                     NativeMethods.Cancel();
                     break;
                 default:
-                    Log.WriteLine(Log.Level.error, $"Unknown state: {this.dialogState}");
+                    Log.WriteLine(Log.Level.Error, $"Unknown state: {this.dialogState}");
                     goto case DialogState.Idle;
             }
         }

@@ -133,7 +133,7 @@ namespace Scan.UserControls.SettingPanels
                     OnOptionsSelected();
                     break;
                 default:
-                    Log.WriteLine(Log.Level.ERROR, $"Unsupported index: {index}");
+                    Log.WriteLine(Log.Level.Error, $"Unsupported index: {index}");
                     break;
             }
         }

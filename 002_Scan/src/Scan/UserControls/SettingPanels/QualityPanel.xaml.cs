@@ -148,7 +148,7 @@ namespace Scan.UserControls.SettingPanels
                     ExposuresPerLine128RadioButton.IsChecked = true;
                     break;
                 default:
-                    Log.WriteLine(Log.Level.ERROR, $"Unsupported exposures per line: {current.ExposuresPerLine}");
+                    Log.WriteLine(Log.Level.Error, $"Unsupported exposures per line: {current.ExposuresPerLine}");
                     goto case 1;
             }
 

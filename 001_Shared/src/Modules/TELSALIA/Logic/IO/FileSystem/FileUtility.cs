@@ -22,19 +22,19 @@ namespace TELSALIA.Logic.IO.FileSystem
         public static bool CreateFolder(string folder, bool logging = true)
         {
 			if (logging)
-				Log.WriteLine(Log.Level.DEBUG, "folder: " + folder);
+				Log.WriteLine(Log.Level.Debug, "folder: " + folder);
 
 			if (string.IsNullOrEmpty(folder))
 			{
 				if (logging)
-					Log.WriteLine(Log.Level.ERROR, "folder IsNullOrEmpty");
+					Log.WriteLine(Log.Level.Error, "folder IsNullOrEmpty");
 				return false;
 			}
 
 			if (Directory.Exists(folder))
 			{
 				if (logging)
-					Log.WriteLine(Log.Level.DEBUG, "folder (" + folder + ") already exists");
+					Log.WriteLine(Log.Level.Debug, "folder (" + folder + ") already exists");
 				return false;
 			}
 
@@ -46,24 +46,24 @@ namespace TELSALIA.Logic.IO.FileSystem
 			catch (Exception ex)
 			{
 				if (logging)
-					Log.WriteLine(Log.Level.ERROR, "Unable to create: " + folder + ", Exception: " + ex.Message);
+					Log.WriteLine(Log.Level.Error, "Unable to create: " + folder + ", Exception: " + ex.Message);
 				return false;
 			}
 		}
 
 		public static bool RemoveFolder(string folder, bool recursive)
 		{
-			Log.WriteLine(Log.Level.DEBUG, string.Format("folder: {0}, recursive: {1}", folder ?? "", recursive));
+			Log.WriteLine(Log.Level.Debug, string.Format("folder: {0}, recursive: {1}", folder ?? "", recursive));
 
 			if (string.IsNullOrEmpty(folder))
 			{
-				Log.WriteLine(Log.Level.ERROR, "folder IsNullOrEmpty");
+				Log.WriteLine(Log.Level.Error, "folder IsNullOrEmpty");
 				return false;
 			}
 
 			if (!Directory.Exists(folder))
 			{
-				Log.WriteLine(Log.Level.INFO, "folder (" + folder + ") does not exist");
+				Log.WriteLine(Log.Level.Info, "folder (" + folder + ") does not exist");
 				return false;
 			}
 
@@ -74,24 +74,24 @@ namespace TELSALIA.Logic.IO.FileSystem
 			}
 			catch (Exception ex)
 			{
-				Log.WriteLine(Log.Level.ERROR, "Unable to remove: " + folder + ", Exception: " + ex.Message);
+				Log.WriteLine(Log.Level.Error, "Unable to remove: " + folder + ", Exception: " + ex.Message);
 				return false;
 			}
 		}
 
 		public static bool DeleteFile(string fullFileName)
 		{
-			Log.WriteLine(Log.Level.DEBUG, "fullFileName: " + fullFileName);
+			Log.WriteLine(Log.Level.Debug, "fullFileName: " + fullFileName);
 
 			if (string.IsNullOrEmpty(fullFileName))
 			{
-				Log.WriteLine(Log.Level.ERROR, "fullFileName IsNullOrEmpty");
+				Log.WriteLine(Log.Level.Error, "fullFileName IsNullOrEmpty");
 				return false;
 			}
 
 			if (!File.Exists(fullFileName))
 			{
-				Log.WriteLine(Log.Level.INFO, "fullFileName (" + fullFileName + ") does not exist");
+				Log.WriteLine(Log.Level.Info, "fullFileName (" + fullFileName + ") does not exist");
 				return false;
 			}
 
@@ -102,24 +102,24 @@ namespace TELSALIA.Logic.IO.FileSystem
 			}
 			catch (Exception ex)
 			{
-				Log.WriteLine(Log.Level.ERROR, "Unable to delete: " + fullFileName + ", Exception: " + ex.Message);
+				Log.WriteLine(Log.Level.Error, "Unable to delete: " + fullFileName + ", Exception: " + ex.Message);
 				return false;
 			}
 		}
 
 		public static bool RecycleFile(string fullFileName)
 		{
-			Log.WriteLine(Log.Level.DEBUG, "fullFileName: " + fullFileName);
+			Log.WriteLine(Log.Level.Debug, "fullFileName: " + fullFileName);
 
 			if (string.IsNullOrEmpty(fullFileName))
 			{
-				Log.WriteLine(Log.Level.ERROR, "fullFileName IsNullOrEmpty");
+				Log.WriteLine(Log.Level.Error, "fullFileName IsNullOrEmpty");
 				return false;
 			}
 
 			if (!File.Exists(fullFileName))
 			{
-				Log.WriteLine(Log.Level.INFO, "fullFileName (" + fullFileName + ") does not exist");
+				Log.WriteLine(Log.Level.Info, "fullFileName (" + fullFileName + ") does not exist");
 				return false;
 			}
 
@@ -133,7 +133,7 @@ namespace TELSALIA.Logic.IO.FileSystem
 			}
 			catch (Exception ex)
 			{
-				Log.WriteLine(Log.Level.ERROR, "Unable to delete: " + fullFileName + ", Exception: " + ex.Message);
+				Log.WriteLine(Log.Level.Error, "Unable to delete: " + fullFileName + ", Exception: " + ex.Message);
 				return false;
 			}
 		}
@@ -147,29 +147,29 @@ namespace TELSALIA.Logic.IO.FileSystem
 
 		public static bool MoveFolder(string source, string target)
 		{
-			Log.WriteLine(Log.Level.DEBUG, "source: " + source + ", target: " + target);
+			Log.WriteLine(Log.Level.Debug, "source: " + source + ", target: " + target);
 
 			if (string.IsNullOrEmpty(source))
 			{
-				Log.WriteLine(Log.Level.ERROR, "source IsNullOrEmpty");
+				Log.WriteLine(Log.Level.Error, "source IsNullOrEmpty");
 				return false;
 			}
 
 			if (string.IsNullOrEmpty(target))
 			{
-				Log.WriteLine(Log.Level.ERROR, "target IsNullOrEmpty");
+				Log.WriteLine(Log.Level.Error, "target IsNullOrEmpty");
 				return false;
 			}
 
 			if (!Directory.Exists(source))
 			{
-				Log.WriteLine(Log.Level.ERROR, "source (" + source + ") does not exist");
+				Log.WriteLine(Log.Level.Error, "source (" + source + ") does not exist");
 				return false;
 			}
 
 			if (source == target)
 			{
-				Log.WriteLine(Log.Level.INFO, "source and target (" + source + ") are identical");
+				Log.WriteLine(Log.Level.Info, "source and target (" + source + ") are identical");
 				return true;
 			}
 
@@ -180,47 +180,47 @@ namespace TELSALIA.Logic.IO.FileSystem
 			}
 			catch (Exception ex)
 			{
-				Log.WriteLine(Log.Level.ERROR, "Unable to move: " + source + ", Exception: " + ex.Message);
+				Log.WriteLine(Log.Level.Error, "Unable to move: " + source + ", Exception: " + ex.Message);
 				return false;
 			}
 		}
 
         public static bool MoveOrCopyFolder(string source, string target)
         {
-			Log.WriteLine(Log.Level.DEBUG, "source: " + source + ", target: " + target);
+			Log.WriteLine(Log.Level.Debug, "source: " + source + ", target: " + target);
 
 			if (MoveFolder(source, target))
 				return true;
-			Log.WriteLine(Log.Level.WARN, "Moving failed, try copying instead, source: " + source + ", target: " + target);
+			Log.WriteLine(Log.Level.Warning, "Moving failed, try copying instead, source: " + source + ", target: " + target);
 
 			return CopyFolder(source, target);
 		}
 
 		public static bool MoveFile(string source, string target, bool overwrite)
 		{
-			Log.WriteLine(Log.Level.DEBUG, "source: " + source + ", target: " + target);
+			Log.WriteLine(Log.Level.Debug, "source: " + source + ", target: " + target);
 
 			if (string.IsNullOrEmpty(source))
 			{
-				Log.WriteLine(Log.Level.ERROR, "source IsNullOrEmpty");
+				Log.WriteLine(Log.Level.Error, "source IsNullOrEmpty");
 				return false;
 			}
 
 			if (string.IsNullOrEmpty(target))
 			{
-				Log.WriteLine(Log.Level.ERROR, "target IsNullOrEmpty");
+				Log.WriteLine(Log.Level.Error, "target IsNullOrEmpty");
 				return false;
 			}
 
 			if (!File.Exists(source))
 			{
-				Log.WriteLine(Log.Level.ERROR, "source (" + source + ") does not exist");
+				Log.WriteLine(Log.Level.Error, "source (" + source + ") does not exist");
 				return false;
 			}
 
 			if (source == target)
 			{
-				Log.WriteLine(Log.Level.INFO, "source and target (" + source + ") are identical");
+				Log.WriteLine(Log.Level.Info, "source and target (" + source + ") are identical");
 				return true;
 			}
 
@@ -233,36 +233,36 @@ namespace TELSALIA.Logic.IO.FileSystem
 			}
 			catch (Exception ex)
 			{
-				Log.WriteLine(Log.Level.ERROR, "Unable to move: " + source + " to " + target + ", Exception: " + ex.Message);
+				Log.WriteLine(Log.Level.Error, "Unable to move: " + source + " to " + target + ", Exception: " + ex.Message);
 				return false;
 			}
 		}
 
 		public static bool CopyFolder(string source, string target)
 		{
-			Log.WriteLine(Log.Level.DEBUG, "source: " + source + ", target: " + target);
+			Log.WriteLine(Log.Level.Debug, "source: " + source + ", target: " + target);
 
 			if (string.IsNullOrEmpty(source))
 			{
-				Log.WriteLine(Log.Level.ERROR, "source IsNullOrEmpty");
+				Log.WriteLine(Log.Level.Error, "source IsNullOrEmpty");
 				return false;
 			}
 
 			if (string.IsNullOrEmpty(target))
 			{
-				Log.WriteLine(Log.Level.ERROR, "target IsNullOrEmpty");
+				Log.WriteLine(Log.Level.Error, "target IsNullOrEmpty");
 				return false;
 			}
 
 			if (!Directory.Exists(source))
 			{
-				Log.WriteLine(Log.Level.ERROR, "source (" + source + ") does not exist");
+				Log.WriteLine(Log.Level.Error, "source (" + source + ") does not exist");
 				return false;
 			}
 
 			if (source == target)
 			{
-				Log.WriteLine(Log.Level.INFO, "source and target (" + source + ") are identical");
+				Log.WriteLine(Log.Level.Info, "source and target (" + source + ") are identical");
 				return true;
 			}
 
@@ -283,36 +283,36 @@ namespace TELSALIA.Logic.IO.FileSystem
 			}
 			catch (Exception ex)
 			{
-				Log.WriteLine(Log.Level.ERROR, "Unable to copy: " + source + ", Exception: " + ex.Message);
+				Log.WriteLine(Log.Level.Error, "Unable to copy: " + source + ", Exception: " + ex.Message);
 				return false;
 			}
 		}
 
 		public static bool CopyFile(string source, string target, bool overwrite)
 		{
-			Log.WriteLine(Log.Level.DEBUG, "source: " + source + ", target: " + target);
+			Log.WriteLine(Log.Level.Debug, "source: " + source + ", target: " + target);
 
 			if (string.IsNullOrEmpty(source))
 			{
-				Log.WriteLine(Log.Level.ERROR, "source IsNullOrEmpty");
+				Log.WriteLine(Log.Level.Error, "source IsNullOrEmpty");
 				return false;
 			}
 
 			if (string.IsNullOrEmpty(target))
 			{
-				Log.WriteLine(Log.Level.ERROR, "target IsNullOrEmpty");
+				Log.WriteLine(Log.Level.Error, "target IsNullOrEmpty");
 				return false;
 			}
 
 			if (!File.Exists(source))
 			{
-				Log.WriteLine(Log.Level.ERROR, "source (" + source + ") does not exist");
+				Log.WriteLine(Log.Level.Error, "source (" + source + ") does not exist");
 				return false;
 			}
 
 			if (source == target)
 			{
-				Log.WriteLine(Log.Level.INFO, "source and target (" + source + ") are identical");
+				Log.WriteLine(Log.Level.Info, "source and target (" + source + ") are identical");
 				return true;
 			}
 
@@ -323,7 +323,7 @@ namespace TELSALIA.Logic.IO.FileSystem
 			}
 			catch (Exception ex)
 			{
-				Log.WriteLine(Log.Level.ERROR, "Unable to copy: " + source + ", Exception: " + ex.Message);
+				Log.WriteLine(Log.Level.Error, "Unable to copy: " + source + ", Exception: " + ex.Message);
 				return false;
 			}
 		}
@@ -332,7 +332,7 @@ namespace TELSALIA.Logic.IO.FileSystem
         {
 			if (string.IsNullOrEmpty(path))
 			{
-				Log.WriteLine(Log.Level.ERROR, "path IsNullOrEmpty");
+				Log.WriteLine(Log.Level.Error, "path IsNullOrEmpty");
 				return 0;
 			}
 
@@ -341,7 +341,7 @@ namespace TELSALIA.Logic.IO.FileSystem
 				if(path[0].Equals('\\'))
 					return (long)PInvoke.Kernel32.NativeMethods.GetDiskFreeSpaceEx(path);
 
-				Log.WriteLine(Log.Level.ERROR, "path (" + path + ") has invalid first char");
+				Log.WriteLine(Log.Level.Error, "path (" + path + ") has invalid first char");
 				return 0;
 			}
 
@@ -352,7 +352,7 @@ namespace TELSALIA.Logic.IO.FileSystem
 			}
 			catch (Exception ex)
 			{
-				Log.WriteLine(Log.Level.WARN, "Exception: " + ex.Message);
+				Log.WriteLine(Log.Level.Warning, "Exception: " + ex.Message);
 				return 0;
 			}
 		}
@@ -361,13 +361,13 @@ namespace TELSALIA.Logic.IO.FileSystem
 		{
 			if (string.IsNullOrEmpty(path))
 			{
-				Log.WriteLine(Log.Level.ERROR, "path IsNullOrEmpty");
+				Log.WriteLine(Log.Level.Error, "path IsNullOrEmpty");
 				return false;
 			}
 
 			if (!char.IsLetter(path[0]))
 			{
-				Log.WriteLine(Log.Level.ERROR, "path (" + path + ") has invalid first char");
+				Log.WriteLine(Log.Level.Error, "path (" + path + ") has invalid first char");
 				return false;
 			}
 
@@ -378,7 +378,7 @@ namespace TELSALIA.Logic.IO.FileSystem
 			}
 			catch (Exception ex)
 			{
-				Log.WriteLine(Log.Level.WARN, "Exception: " + ex.Message);
+				Log.WriteLine(Log.Level.Warning, "Exception: " + ex.Message);
 				return false;
 			}
 
@@ -396,7 +396,7 @@ namespace TELSALIA.Logic.IO.FileSystem
 					return false;
 
 				default:
-					Log.WriteLine(Log.Level.ERROR, string.Format("Unknown DriveType ({0})", drive.DriveType));
+					Log.WriteLine(Log.Level.Error, string.Format("Unknown DriveType ({0})", drive.DriveType));
 					return false;
 			}
 		}
@@ -405,7 +405,7 @@ namespace TELSALIA.Logic.IO.FileSystem
 		{
 			if (filename == null)
 			{
-				Log.WriteLine(Log.Level.ERROR, "filename == null");
+				Log.WriteLine(Log.Level.Error, "filename == null");
 				return false;
 			}
 
@@ -448,7 +448,7 @@ namespace TELSALIA.Logic.IO.FileSystem
 			}
 			catch (Exception ex)
 			{
-				Log.WriteLine(Log.Level.WARN, "Exception: " + ex.Message);
+				Log.WriteLine(Log.Level.Warning, "Exception: " + ex.Message);
 				return false;
 			}
 		}

@@ -51,7 +51,7 @@ namespace TELSALIA.Logic.IO.FileSystem
 			}
 			catch (CryptographicException ex)
 			{
-				Log.WriteLine(Log.Level.ERROR, ex.Message);
+				Log.WriteLine(Log.Level.Error, ex.Message);
 				return null;
 			}
 		}
