@@ -25,8 +25,6 @@ namespace Ctx.Errors
 
         public enum CtxLogicErrorValue { cancelled = 1, Cancel, CalibrateSP_LoadPaper, Email_FailedToSend, ExportAborted, NoImageData }
 
-        public const CtxLogicErrorValue NoImageData = CtxLogicErrorValue.NoImageData;
-
         public static CtxResult CreateCtxResult(CtxLogicErrorValue value) => CtxResult.Create(Module, (ushort)value, CtxErrorCategory.Error);
     }
 

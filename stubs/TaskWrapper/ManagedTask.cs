@@ -316,7 +316,7 @@ public sealed class ManagedTask : IDisposable
                 break;
             case TransferSourceType.Memory:
                 if (memory == null)
-                    return (CtxLogicErrors.CreateCtxResult(CtxLogicErrors.NoImageData), null);
+                    return (CtxLogicErrors.CreateCtxResult(CtxLogicErrors.CtxLogicErrorValue.NoImageData), null);
                 image = FromMemory(memory, source.memoryOptions);
                 break;
             default:
@@ -376,7 +376,7 @@ public sealed class ManagedTask : IDisposable
     {
         var detected = new FilterSizeDetectResult();
         if (memory is not { } image)
-            return Tuple.Create(CtxLogicErrors.CreateCtxResult(CtxLogicErrors.NoImageData), detected);
+            return Tuple.Create(CtxLogicErrors.CreateCtxResult(CtxLogicErrors.CtxLogicErrorValue.NoImageData), detected);
         int left = image.Width, top = image.Height, right = -1, bottom = -1;
         for (int y = 0; y < image.Height; y++)
             for (int x = 0; x < image.Width; x++)

@@ -11,7 +11,7 @@ namespace TELSALIA.Logic.TaskWrapper.TaskEngine
 
     public enum TransferSourceType { Scanner, File, Memory, Email }
 
-    public enum TransferTargetType { Renderer, File, Printer, CLIENT, ScanFile = File, PrinterQueue = Printer }
+    public enum TransferTargetType { Renderer, File, Printer, CLIENT }
 
     public class DriverSetup
     {
@@ -119,7 +119,6 @@ namespace TELSALIA.Logic.TaskWrapper.ImageTransfer
     public enum ColorDepthType
     {
         Rgb, Rgb16, Gray8, Gray16, Bw, Palette,
-        RgbLinear8 = Rgb, RgbLinear16 = Rgb16, Bit16 = Rgb16, GrayScale8 = Gray8, GrayScale16 = Gray16, Mono1 = Bw, Indexed8 = Palette,
     }
 
     public struct RGBQUAD
@@ -272,9 +271,9 @@ namespace TELSALIA.Logic.TaskWrapper.Filter
 
 namespace TELSALIA.Logic.TaskWrapper.File
 {
-    public enum FileFormatType { bmp, dwf, jpeg, jpx, pdf, png, tiff, CLC, TIFF = tiff }
+    public enum FileFormatType { bmp, dwf, jpeg, jpx, pdf, png, tiff, CLC }
 
-    public enum TiffCompressionType { None, Lzw, PackedBits, Group3Fax, Group4Fax, Uncompressed = None, Group3 = Group3Fax, Group4 = Group4Fax }
+    public enum TiffCompressionType { None, Lzw, PackedBits, Group3Fax, Group4Fax }
 
     public enum PdfVersion { PDF, PDF_A2b }
 

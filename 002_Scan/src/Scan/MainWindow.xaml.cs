@@ -505,7 +505,7 @@ namespace Scan
                 return true;
             }
 
-            var noImageData = CtxLogicErrors.CreateCtxResult(CtxLogicErrors.NoImageData);
+            var noImageData = CtxLogicErrors.CreateCtxResult(CtxLogicErrors.CtxLogicErrorValue.NoImageData);
 
             // This error is legit, we closed the window
             var cancelledByUser = CtxResult.Create(

@@ -1,7 +1,7 @@
 using CtxLog;
 using TELSALIA.Logic.TaskWrapper.File;
 using Scan.DataTypes.Enums;
-using TiffCompressionType = TELSALIA.Logic.TaskWrapper.File.TiffCompressionType;
+using TaskTiffCompressionType = TELSALIA.Logic.TaskWrapper.File.TiffCompressionType;
 using Scan.Properties;
 
 namespace Scan.ExtensionMethods
@@ -26,21 +26,21 @@ namespace Scan.ExtensionMethods
             }
         }
 
-        public static TiffCompressionType TaskValue(this DwfBwCompressionType compression)
+        public static TaskTiffCompressionType TaskValue(this DwfBwCompressionType compression)
         {
             switch (compression)
             {
                 case DwfBwCompressionType.Uncompressed:
-                    return TiffCompressionType.Uncompressed;
+                    return TaskTiffCompressionType.None;
                 case DwfBwCompressionType.Lzw:
-                    return TiffCompressionType.Lzw;
+                    return TaskTiffCompressionType.Lzw;
                 case DwfBwCompressionType.Group3:
-                    return TiffCompressionType.Group3;
+                    return TaskTiffCompressionType.Group3Fax;
                 case DwfBwCompressionType.Group4:
-                    return TiffCompressionType.Group4;
+                    return TaskTiffCompressionType.Group4Fax;
                 default:
                     Log.WriteLine(Log.Level.Error, $"Unknown compression: {compression}");
-                    return TiffCompressionType.Uncompressed;
+                    return TaskTiffCompressionType.None;
             }
         }
     }

@@ -27,7 +27,7 @@ public static class TaskSettingsExtensions
     options.resolutionMethod = rd.Descreen ? ResolutionMethodType.SelectLower : ResolutionMethodType.Exact;
     options.colorSpace = 0xff;
 
-    options.colorDepth = settings.Scan.ScanAs16Bit ? ColorDepthType.RgbLinear16 : ColorDepthType.RgbLinear8;
+    options.colorDepth = settings.Scan.ScanAs16Bit ? ColorDepthType.Rgb16 : ColorDepthType.Rgb;
     options.exposuresPerLine = settings.Scan.ScanAs16Bit ? settings.Scan.ExposuresPerLine : 1;
     options.originalPosition = system.NeutralTablePosition.ToOriginalPositionType();
     options.lightCycleMode = settings.Scan.Illumination.Mode.ToTask();
@@ -42,7 +42,7 @@ public static class TaskSettingsExtensions
     options.speed = 0xff;
     options.manualLoad = ManualLoadFlags.NeutralRestTopEnable;
 
-    options.colorDepth = ColorDepthType.RgbLinear8;
+    options.colorDepth = ColorDepthType.Rgb;
 
     options.originalPosition = OriginalPositionType.NeutralRestTop;
     options.Dpi = 300;
@@ -100,7 +100,7 @@ public static class TaskSettingsExtensions
     switch (settings.ImageType)
     {
       case ImageType.Color:
-        options.colorDepth = output16Bit ? ColorDepthType.RgbLinear16 : ColorDepthType.RgbLinear8;
+        options.colorDepth = output16Bit ? ColorDepthType.Rgb16 : ColorDepthType.Rgb;
         break;
 
       case ImageType.ColorIndexed:
@@ -111,17 +111,17 @@ public static class TaskSettingsExtensions
           goto case ImageType.Color;
         }
 
-        options.colorDepth = ColorDepthType.Indexed8;
+        options.colorDepth = ColorDepthType.Palette;
 
         tempSettings.FillPalette(settings.ImageType, ref options);
         break;
 
       case ImageType.Grayscale:
-        options.colorDepth = output16Bit ? ColorDepthType.GrayScale16 : ColorDepthType.GrayScale8;
+        options.colorDepth = output16Bit ? ColorDepthType.Gray16 : ColorDepthType.Gray8;
         break;
 
       case ImageType.BwAdaptive2006:
-        options.colorDepth = ColorDepthType.Mono1;
+        options.colorDepth = ColorDepthType.Bw;
         options.bwType = BwType.Adaptive;
 
         options.bwAdaptiveOptions.version = BwaVersion.Bwa2006;
@@ -129,7 +129,7 @@ public static class TaskSettingsExtensions
         break;
 
       case ImageType.BwAdaptive2012:
-        options.colorDepth = ColorDepthType.Mono1;
+        options.colorDepth = ColorDepthType.Bw;
         options.bwType = BwType.Adaptive;
 
         options.bwAdaptiveOptions.version = BwaVersion.Bwa2012;
@@ -137,7 +137,7 @@ public static class TaskSettingsExtensions
         break;
 
       case ImageType.BwErrorDiffused:
-        options.colorDepth = ColorDepthType.Mono1;
+        options.colorDepth = ColorDepthType.Bw;
         options.bwType = BwType.Threshold;
 
         options.bwThresholdOptions.errorDiffusion = BwErrorDiffusionType.Jarvis;
@@ -145,7 +145,7 @@ public static class TaskSettingsExtensions
         break;
 
       case ImageType.BwThreshold:
-        options.colorDepth = ColorDepthType.Mono1;
+        options.colorDepth = ColorDepthType.Bw;
         options.bwType = BwType.Threshold;
 
         options.bwThresholdOptions.errorDiffusion = BwErrorDiffusionType.NoDiffusion;

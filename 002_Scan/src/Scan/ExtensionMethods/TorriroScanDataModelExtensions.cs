@@ -21,12 +21,12 @@ public static class TorriroScanDataModelExtensions
 
         switch (target)
         {
-            case TransferTargetType.ScanFile:
+            case TransferTargetType.File:
             {
                 data.Fill(settings.Current.Task.OutputFile, settings.Current.Task.ImageType);
                 break;
             }
-            case TransferTargetType.PrinterQueue:
+            case TransferTargetType.Printer:
             {
                 data.Fill(settings.Printer);
                 break;

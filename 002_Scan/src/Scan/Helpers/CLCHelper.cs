@@ -129,7 +129,7 @@ public static class CLCHelper
         opt.sourceOptions.source = TransferSourceType.File;
         opt.targetOptions.target = TransferTargetType.Printer;
         opt.sourceOptions.fileOptions.pathOptions.inputPath = PathHelper.ClcGrayBalanceFile();
-        opt.sourceOptions.fileOptions.format = FileFormatType.TIFF;
+        opt.sourceOptions.fileOptions.format = FileFormatType.tiff;
         opt.sourceOptions.fileOptions.clcOptions.landscape = false;
 
         return opt;
@@ -151,7 +151,7 @@ public static class CLCHelper
         opt.sourceOptions.scannerOptions.xOffset = HorizontalAlignmentType.Left.CalculateOffsetX(opt.sourceOptions.scannerOptions.width, maxWidth);
         opt.sourceOptions.scannerOptions.length = Math.Min(maxLength, paddedLength);
         opt.sourceOptions.scannerOptions.colorSpace = 255;
-        opt.sourceOptions.scannerOptions.colorDepth = ColorDepthType.Bit16;
+        opt.sourceOptions.scannerOptions.colorDepth = ColorDepthType.Rgb16;
         opt.sourceOptions.scannerOptions.originalPosition = OriginalPositionType.NotSpecified;
         opt.targetOptions.target = TransferTargetType.File;
         opt.targetOptions.file1.fileFormat = FileFormatType.CLC;
