@@ -20,7 +20,7 @@ public class PrinterEmailTests : IClassFixture<UserDataFolder>, IDisposable
         using var state = await DemoState.Start(root);
         var handler = new TransferHandler(state);
         Assert.True((await handler.Scan()).IsOK());
-        await state.Printer.UpdateIfNeccessary();
+        await state.Printer.UpdateIfNecessary();
         var printers = state.Printer.Printers!;
         await PrinterHelper.SelectPrinter(printers.Hardcoded[0], state.Printer.DriverNames!.Hardcoded[0], state, state.GuiContext);
         Assert.Equal(printers.Hardcoded[0], state.Printer.PrinterName!.Hardcoded);

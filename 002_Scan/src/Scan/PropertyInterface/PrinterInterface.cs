@@ -89,7 +89,7 @@ namespace Scan.PropertyInterface
             DriverNames = null;
         }
 
-        public async Task UpdateIfNeccessary()
+        public async Task UpdateIfNecessary()
         {
             if (Printers == null)
             {

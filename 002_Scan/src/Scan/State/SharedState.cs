@@ -134,7 +134,7 @@ namespace Scan.State
 
         private async Task UpdatePrinter()
         {
-            await Printer.UpdateIfNeccessary().ConfigureAwait(true);
+            await Printer.UpdateIfNecessary().ConfigureAwait(true);
 
             var printers = Printer.Printers ?? EnumerationResult<string>.Empty;
             var driver = Printer.DriverNames ?? EnumerationResult<string>.Empty;

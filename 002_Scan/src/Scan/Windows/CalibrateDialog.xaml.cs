@@ -251,10 +251,10 @@ namespace Scan.Windows {
             setup.additionalText = $"Calling Exe: {PathHelper.ProgramName()}, buildNr: {InstallSettings.Build}";
             setup.scanner = state.Scanner.CurrentScannerHandle;
 
-            setup.ErrorOccured = OnErrorOccured;
+            setup.ErrorOccurred = OnErrorOccurred;
             setup.ProgressChanged = OnProgressChanged;
             setup.ChangeSheetNeeded = OnChangeSheetNeeded;
-            setup.It8RefefenceNeeded = OnIt8RefefenceNeeded;
+            setup.It8ReferenceNeeded = OnIt8ReferenceNeeded;
             setup.WarmingUpChanged = OnWarmingUpChanged;
             setup.ShowCameraLayoutGraph = OnShowCameraLayoutGraph;
 
@@ -400,7 +400,7 @@ namespace Scan.Windows {
             Update();
         }
 
-        private void OnErrorOccured(IntPtr caller, UInt32 ctxResultCode) {
+        private void OnErrorOccurred(IntPtr caller, UInt32 ctxResultCode) {
             // called not from GUI thread
             guiContext.Send(_ => {
                 Log.WriteLine(Log.Level.Error, $"ctxResultCode: {ctxResultCode}");
@@ -430,9 +430,9 @@ namespace Scan.Windows {
             return false;
         }
 
-        private StringBuilder OnIt8RefefenceNeeded(IntPtr caller, StringBuilder it8Name) {
+        private StringBuilder OnIt8ReferenceNeeded(IntPtr caller, StringBuilder it8Name) {
             Log.WriteLine(Log.Level.Trace, $"Requested: {it8Name}");
-            StringBuilder it8Path = OnIt8RefefenceNeededHelper(it8Name);
+            StringBuilder it8Path = OnIt8ReferenceNeededHelper(it8Name);
             bool exists = FileUtility.FileExists(it8Path.ToString());
             if (!exists) {
                 cancel = true;
@@ -442,7 +442,7 @@ namespace Scan.Windows {
             return it8Path;
         }
 
-        private StringBuilder OnIt8RefefenceNeededHelper(StringBuilder it8Name) {
+        private StringBuilder OnIt8ReferenceNeededHelper(StringBuilder it8Name) {
             string pathPredefined = System.IO.Path.Combine(PathHelper.It8Path(PathType.Predefined), it8Name.ToString());
             if (FileUtility.FileExists(pathPredefined)) {
                 return new StringBuilder(pathPredefined);

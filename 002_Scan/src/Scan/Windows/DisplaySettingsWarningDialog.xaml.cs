@@ -14,7 +14,7 @@ public partial class DisplaySettingsWarningDialog
     
     private DisplaySettingsWarningDialog() {
         InitializeComponent();
-        InitalizeWarningLabel();
+        InitializeWarningLabel();
     }
     
     #endregion
@@ -59,7 +59,7 @@ public partial class DisplaySettingsWarningDialog
         Owner.Center(this);
     }
 
-    private void InitalizeWarningLabel() {
+    private void InitializeWarningLabel() {
         WarningLabel.Content = string.Format(
             Culture.UICulture,
             CompositeFormatResources.DisplaySettingsWarningDialog_WarningText,

@@ -17,7 +17,7 @@ public partial class FirmwareUpdateNeededDialog : Window
         this.scanner = scanner;
         this.status = status;
         InitializeComponent();
-        Initalize();
+        Initialize();
     }
 
     private static bool Show(Window owner, ScannerInterface scanner, FirmwareStatus status)
@@ -48,7 +48,7 @@ public partial class FirmwareUpdateNeededDialog : Window
         Owner.Center(this);
     }
 
-    private void Initalize()
+    private void Initialize()
         /******************************/
     {
         WarningLabel.Content = status == FirmwareStatus.UpdateRequired

@@ -112,10 +112,10 @@ namespace Scan.Windows
 
       await UpdateBidir( doforce: false ).ConfigureAwait( true );
 
-      StartBidirTimerIfNeccessary( TimeSpan.FromSeconds( 5 ) );
+      StartBidirTimerIfNecessary( TimeSpan.FromSeconds( 5 ) );
     }
 
-    private void StartBidirTimerIfNeccessary( TimeSpan interval )
+    private void StartBidirTimerIfNecessary( TimeSpan interval )
     {
       if ( bidirSupported )
       {
@@ -133,13 +133,13 @@ namespace Scan.Windows
     {
       // Get printer data
 
-      await state.Printer.UpdateIfNeccessary().ConfigureAwait( true );
+      await state.Printer.UpdateIfNecessary().ConfigureAwait( true );
 
       printers = state.Printer.Printers ?? EnumerationResult<string>.Empty;
       driverNames = state.Printer.DriverNames ?? EnumerationResult<string>.Empty;
 
       // Always call ReadPrinterSettings after read printer list, 
-      // because ReadPrinterList will call StartBidirTimerIfNeccessary,
+      // because ReadPrinterList will call StartBidirTimerIfNecessary,
       // which might call bidir threads (e.g., start new ones) in a bad order.
       // We don't want to end up with old bidir values being passed to GUI 
       // after ReadPrinterSettings has been called.
@@ -155,7 +155,7 @@ namespace Scan.Windows
     {
       // Get printer data
 
-      await state.Printer.UpdateIfNeccessary().ConfigureAwait( true );
+      await state.Printer.UpdateIfNecessary().ConfigureAwait( true );
 
       currentPrinter = state.Printer.PrinterName ?? ValueResult<string>.Empty;
 
@@ -165,7 +165,7 @@ namespace Scan.Windows
 
       await UpdateBidir( doforce: true ).ConfigureAwait( true );
 
-      StartBidirTimerIfNeccessary( TimeSpan.Zero );
+      StartBidirTimerIfNecessary( TimeSpan.Zero );
     }
 
     private async Task ResetBidir()

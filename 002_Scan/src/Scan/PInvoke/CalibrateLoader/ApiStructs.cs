@@ -17,10 +17,10 @@ namespace Scan.PInvoke.CalibrateLoader
         [MarshalAs(UnmanagedType.Bool)] public bool reserveScanner;
         [MarshalAs(UnmanagedType.Bool)] public bool keepFolder;
         public IntPtr caller;
-        public ErrorOccuredHandler ErrorOccured;
+        public ErrorOccurredHandler ErrorOccurred;
         public ProgressHandler ProgressChanged;
         public ChangeSheetHandler ChangeSheetNeeded;
-        public NeedIt8RefHandler It8RefefenceNeeded;
+        public NeedIt8RefHandler It8ReferenceNeeded;
         public WarmingUpHandler WarmingUpChanged;
         public ShowCameraLayoutGraphHandler ShowCameraLayoutGraph;
 

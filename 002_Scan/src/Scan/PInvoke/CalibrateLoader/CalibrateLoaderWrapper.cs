@@ -6,7 +6,7 @@ using System.Text;
 namespace Scan.PInvoke.CalibrateLoader
 {
     public delegate bool ChangeSheetHandler(IntPtr caller, int sheet);
-    public delegate void ErrorOccuredHandler(IntPtr caller, uint ctxResultCode);
+    public delegate void ErrorOccurredHandler(IntPtr caller, uint ctxResultCode);
     public delegate StringBuilder NeedIt8RefHandler(IntPtr caller, StringBuilder it8Name);
     public delegate void ProgressHandler(IntPtr caller, int secondsRemains);
     public delegate void ShowCameraLayoutGraphHandler(IntPtr caller);

@@ -450,7 +450,7 @@ namespace Scan.UserControls.SettingPanels
 
 		private void UpdateCompression(OutputFileSettings current, OutputFileSettings preset)
 		{
-			DwfColorGraycaleQualityControl.InitAsInt(
+			DwfColorGrayscaleQualityControl.InitAsInt(
 				new()
 				{
 					Default = preset.DwfCompression,
@@ -569,9 +569,9 @@ namespace Scan.UserControls.SettingPanels
 			CompressionBlackWhiteTitle.Visibility = hasBlackWhiteVisible;
 
 			var isDwfVisible = current.FileFormat == FileFormatType.Dwf ? Visibility.Visible : Visibility.Collapsed;
-			DwfColorGraycaleQualityMargin.Visibility = isDwfVisible;
-			DwfColorGraycaleQualityLabel.Visibility = isDwfVisible;
-			DwfColorGraycaleQualityControl.Visibility = isDwfVisible;
+			DwfColorGrayscaleQualityMargin.Visibility = isDwfVisible;
+			DwfColorGrayscaleQualityLabel.Visibility = isDwfVisible;
+			DwfColorGrayscaleQualityControl.Visibility = isDwfVisible;
 			DwfBlackWhiteCompressionMargin.Visibility = isDwfVisible;
 			DwfBlackWhiteCompressionLabel.Visibility = isDwfVisible;
 			DwfBlackWhiteCompressionComboBox.Visibility = isDwfVisible;
@@ -619,14 +619,14 @@ namespace Scan.UserControls.SettingPanels
 			ResetTiffBlackWhiteCompressionButton.Visibility = isTiffVisible;
 		}
 
-		private void DwfColorGraycaleQualityControl_ValueChanged(object sender, RoutedPropertyChangedEventArgs<double> e)
+		private void DwfColorGrayscaleQualityControl_ValueChanged(object sender, RoutedPropertyChangedEventArgs<double> e)
 		{
 			if (State == null)
 				return;
 
-			if (State.Settings.Current.Task.OutputFile.DwfCompression != DwfColorGraycaleQualityControl.ValueAsInt)
+			if (State.Settings.Current.Task.OutputFile.DwfCompression != DwfColorGrayscaleQualityControl.ValueAsInt)
 			{
-				State.Settings.Current.Task.OutputFile.DwfCompression = DwfColorGraycaleQualityControl.ValueAsInt;
+				State.Settings.Current.Task.OutputFile.DwfCompression = DwfColorGrayscaleQualityControl.ValueAsInt;
 				State.Update.SendSettingsUpdated(UpdateType.Setting, nameof(OutputFileSettings.DwfCompression));
 			}
 		}

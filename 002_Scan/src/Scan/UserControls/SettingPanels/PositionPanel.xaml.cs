@@ -48,7 +48,7 @@ namespace Scan.UserControls.SettingPanels
 
         private List<int> lasersUsedForAutoBridgeMovement = new List<int>();
 
-        private readonly MovingAverage movingAverageHeighInch = new MovingAverage(10);
+        private readonly MovingAverage movingAverageHeightInch = new MovingAverage(10);
 
         public PositionPanel()
         {
@@ -331,9 +331,9 @@ namespace Scan.UserControls.SettingPanels
 
             var statistics = ScanModuleControl.UpdateLaserGui(running, heightData);
 
-            movingAverageHeighInch.Add(statistics.AverageSelected);
+            movingAverageHeightInch.Add(statistics.AverageSelected);
 
-            UpdateBridgeAutoEnabling(movingAverageHeighInch.GetAverage());
+            UpdateBridgeAutoEnabling(movingAverageHeightInch.GetAverage());
 
             UpdateClearanceHeight(statistics.Max);
 
@@ -415,7 +415,7 @@ namespace Scan.UserControls.SettingPanels
 
             if (finished)
             {
-                movingAverageHeighInch.Reset(0f);
+                movingAverageHeightInch.Reset(0f);
 
                 UpdateBridgeAutoEnabling(0f);
 
@@ -663,7 +663,7 @@ namespace Scan.UserControls.SettingPanels
 
         private async void ScanModuleControl_LaserSelectionChanged(object sender, EventArgs e)
         {
-            movingAverageHeighInch.Reset(0f);
+            movingAverageHeightInch.Reset(0f);
 
             await UpdateButtonEnabling().ConfigureAwait(true);
         }
