@@ -57,7 +57,7 @@ public partial class SmtpSettingsDialog
     private SmtpSettings GetSettings()
     {
         int port = int.TryParse(PortTextBox.Text, out int parsedPort) ? parsedPort : SettingsHelper.SmtpPortDefault;
-        SmtpSettings settings = new()
+        return new()
         {
             FromAddress = FromTextBox.Text,
             Server = ServerTextBox.Text,
@@ -66,7 +66,6 @@ public partial class SmtpSettingsDialog
             Password = PasswordBox.Password,
             UseSsl = UseSslCheckBox.IsChecked ?? false
         };
-        return settings;
     }
 
     private async void TestButton_Click(object sender, RoutedEventArgs e)

@@ -377,7 +377,7 @@ namespace Scan.UserControls.SettingPanels
 			if (SaveAsTypeComboBox.SelectedValue is not int v)
 				return;
 
-			var format = GetSaveAsType((int) SaveAsTypeComboBox.SelectedValue);
+			var format = GetSaveAsType(v);
 
 			if (State.Settings.Current.Task.OutputFile.FileFormat != format)
 			{
@@ -427,7 +427,7 @@ namespace Scan.UserControls.SettingPanels
 			if (IfFileExistsComboBox.SelectedValue is not int v)
 				return;
 
-			var setting = GetIfFileExistsType((int)IfFileExistsComboBox.SelectedValue);
+			var setting = GetIfFileExistsType(v);
 
 			if (State.Settings.Current.Task.OutputFile.IfFileExists != setting)
 			{
@@ -655,7 +655,7 @@ namespace Scan.UserControls.SettingPanels
 			if (DwfBlackWhiteCompressionComboBox.SelectedValue is not int v)
 				return;
 
-			var setting = GetDwfBlackWhiteCompressionType((int)DwfBlackWhiteCompressionComboBox.SelectedValue);
+			var setting = GetDwfBlackWhiteCompressionType(v);
 
 			if (State.Settings.Current.Task.OutputFile.DwfBwCompression != setting)
 			{
@@ -709,7 +709,7 @@ namespace Scan.UserControls.SettingPanels
 			if (Jpg2000CompressionComboBox.SelectedValue is not int v)
 				return;
 
-			var setting = GetJpeg2000CompressionType((int)Jpg2000CompressionComboBox.SelectedValue);
+			var setting = GetJpeg2000CompressionType(v);
 
 			if (State.Settings.Current.Task.OutputFile.Jpeg2000Compression != setting)
 			{
@@ -821,7 +821,7 @@ namespace Scan.UserControls.SettingPanels
 			if (TiffColorGrayscaleCompressionComboBox.SelectedValue is not int v)
 				return;
 
-			var setting = GetTiffColorGrayscaleCompressionType((int)TiffColorGrayscaleCompressionComboBox.SelectedValue);
+			var setting = GetTiffColorGrayscaleCompressionType(v);
 
 			if (State.Settings.Current.Task.OutputFile.TiffCompression != setting)
 			{
@@ -863,7 +863,7 @@ namespace Scan.UserControls.SettingPanels
 			if (TiffBlackWhiteCompressionComboBox.SelectedValue is not int v)
 				return;
 
-			var setting = GetTiffBlackWhiteCompressionType((int)TiffBlackWhiteCompressionComboBox.SelectedValue);
+			var setting = GetTiffBlackWhiteCompressionType(v);
 
 			if (State.Settings.Current.Task.OutputFile.TiffBwCompression != setting)
 			{

@@ -70,7 +70,7 @@ namespace Scan.UserControls.SettingPanels
             if (showOptions)
             {
                 entries.Add(new ValueTextEntry<int> { Value = (int)SpecialEntry.Options, Text = Properties.Resources.PresetPanel_OptionsEntry });
-                entries.Add((ValueTextEntry<int>)null!); // Separator
+                entries.Add(null!); // Separator
             }
 
             // Add simple presets
