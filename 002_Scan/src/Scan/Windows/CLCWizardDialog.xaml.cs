@@ -42,7 +42,7 @@ namespace Scan.Windows {
       state = sharedState;
       this.transferHandler = transferHandler;
       InitializeComponent();
-      InitializeSheetPositionImageImage();
+      InitializeSheetPositionImage();
     }
 
     private bool IsOK => !cancel && result.IsOK();
@@ -56,7 +56,7 @@ namespace Scan.Windows {
     }
     #endregion
 
-    private void InitializeSheetPositionImageImage() {
+    private void InitializeSheetPositionImage() {
       if (this.InDesignMode()) {
         return;
       }
@@ -150,8 +150,7 @@ namespace Scan.Windows {
       if (cancel) {
         return Properties.Resources.CLCWizardDialog_CancelText;
       }
-      var mess = result.FormatText(state.Task);
-      return Properties.Resources.CLCWizardDialog_ErrorText + Environment.NewLine + Environment.NewLine + mess;
+      return Properties.Resources.CLCWizardDialog_ErrorText + Environment.NewLine + Environment.NewLine + result.FormatText(state.Task);
     }
 
     private async void PrintButton_Click(object sender, RoutedEventArgs e) {

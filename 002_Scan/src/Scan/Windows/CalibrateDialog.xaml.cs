@@ -43,7 +43,7 @@ namespace Scan.Windows {
         private int secondsRemains;
         private CancellationTokenSource moveTableCancellationTokenSource = new();
         private bool cancel;
-        private bool IsCalibrationOK => cancel || !errorTexts.IsEmpty;
+        private bool IsCalibrationCancelledOrFailed => cancel || !errorTexts.IsEmpty;
         private readonly bool hasCalibration;
 
         private CalibrateDialog(SharedState sharedState, bool hasCalibration) {
@@ -234,7 +234,7 @@ namespace Scan.Windows {
                     CalibrateButton.SetButtonState(ButtonState.Collapsed);
                     CancelButton.SetButtonState(ButtonState.Collapsed);
                     CloseButton.SetButtonState(ButtonState.Primary);
-                    RestartCalibrationButton.SetButtonState(IsCalibrationOK ? ButtonState.Enabled : ButtonState.Collapsed);
+                    RestartCalibrationButton.SetButtonState(IsCalibrationCancelledOrFailed ? ButtonState.Enabled : ButtonState.Collapsed);
                     InfoTextBox.Text = GetDoneText();
                     break;
                 default:

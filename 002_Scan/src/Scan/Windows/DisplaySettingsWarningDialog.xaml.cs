@@ -27,11 +27,11 @@ public partial class DisplaySettingsWarningDialog
     #region " Public methods "
 
     private static bool Show(Window owner) {
-        var d = new DisplaySettingsWarningDialog {
+        var dialog = new DisplaySettingsWarningDialog {
             Owner = owner
         };
-        d.ShowDialogWithDisabledMainWindow();
-        return d.DontShowAgainCheckBox.IsChecked.GetValueOrDefault(false);
+        dialog.ShowDialogWithDisabledMainWindow();
+        return dialog.DontShowAgainCheckBox.IsChecked.GetValueOrDefault(false);
     }
     
     public static void ShowIfNeeded(Window owner, SystemSettings settings) {

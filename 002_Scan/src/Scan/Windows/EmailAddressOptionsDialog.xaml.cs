@@ -46,10 +46,10 @@ public partial class EmailAddressOptionsDialog
     #region " Public methods "
     
     public static bool Show(Window owner, string currentAddress) {
-        var d = new EmailAddressOptionsDialog(currentAddress) {
+        var dialog = new EmailAddressOptionsDialog(currentAddress) {
             Owner = owner
         };
-        return d.ShowDialogWithDisabledMainWindow() == true;
+        return dialog.ShowDialogWithDisabledMainWindow() == true;
     }
     #endregion
     #region " Private properties "

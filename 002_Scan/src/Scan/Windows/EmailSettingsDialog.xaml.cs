@@ -37,10 +37,10 @@ public partial class EmailSettingsDialog
     #region " Public methods "
     
     public static bool Show(Window owner, SharedState state) {
-        var d = new EmailSettingsDialog(state) {
+        var dialog = new EmailSettingsDialog(state) {
             Owner = owner
         };
-        return d.ShowDialogWithDisabledMainWindow() == true;
+        return dialog.ShowDialogWithDisabledMainWindow() == true;
     }
     #endregion
     #region " Private properties "

@@ -30,10 +30,10 @@ public partial class FirmwareUpdateNeededDialog : Window
     public static bool ShowIfNeeded(Window owner, ScannerInterface scanner)
         /*******************************************************************/
     {
-        FirmwareStatus x = FirmwareHelper.GetFirmwareStatus(scanner);
-        return x == FirmwareStatus.OK
+        FirmwareStatus firmwareStatus = FirmwareHelper.GetFirmwareStatus(scanner);
+        return firmwareStatus == FirmwareStatus.OK
             ? true
-            : Show(owner, scanner, x);
+            : Show(owner, scanner, firmwareStatus);
     }
 
     private void Window_Loaded(object sender, RoutedEventArgs e)
@@ -55,10 +55,10 @@ public partial class FirmwareUpdateNeededDialog : Window
             ? Properties.Resources.FirmwareUpdateNeededDialog_UpdateRequiredText
             : Properties.Resources.FirmwareUpdateNeededDialog_UpdateRecommendedText;
 
-        bool isUpdateable = status != FirmwareStatus.UpdateRequired;
+        bool isUpdateOptional = status != FirmwareStatus.UpdateRequired;
 
-        IgnoreButton.Visibility = isUpdateable ? Visibility.Visible : Visibility.Collapsed;
-        IgnoreMarginLabel.Visibility = isUpdateable ? Visibility.Visible : Visibility.Collapsed;
+        IgnoreButton.Visibility = isUpdateOptional ? Visibility.Visible : Visibility.Collapsed;
+        IgnoreMarginLabel.Visibility = isUpdateOptional ? Visibility.Visible : Visibility.Collapsed;
     }
 
     private async void InstallFirmwareButton_Click(object sender, RoutedEventArgs e)

@@ -21,7 +21,7 @@ namespace Scan.Windows
 
         private string lastSaved = "";
         
-        private readonly System.Windows.Media.Brush folderTextBoxForegroundBrush;
+        private readonly System.Windows.Media.Brush folderTextBlockForegroundBrush;
         private readonly System.Windows.Media.Brush warningTextBlockForegroundBrush;
         private readonly System.Windows.Media.Brush warningBrush;
         
@@ -31,7 +31,7 @@ namespace Scan.Windows
             InitializeComponent();
             DataContext = this;
 
-            folderTextBoxForegroundBrush = FolderTextBlock.Foreground;
+            folderTextBlockForegroundBrush = FolderTextBlock.Foreground;
             warningTextBlockForegroundBrush = WarningTextBlock.Foreground;
             warningBrush = ResourceHelper.WarningBrush;
         }
@@ -81,7 +81,7 @@ namespace Scan.Windows
 
             if (lastSaved == current)
             {
-                FolderTextBlock.Foreground = folderTextBoxForegroundBrush;
+                FolderTextBlock.Foreground = folderTextBlockForegroundBrush;
                 WarningTextBlock.Foreground = warningTextBlockForegroundBrush;
                 WarningTextBlock.Text = "";
 
@@ -97,7 +97,7 @@ namespace Scan.Windows
             }
             else
             {
-                FolderTextBlock.Foreground = folderTextBoxForegroundBrush;
+                FolderTextBlock.Foreground = folderTextBlockForegroundBrush;
                 WarningTextBlock.Foreground = warningTextBlockForegroundBrush;
                 WarningTextBlock.Text = "";
 

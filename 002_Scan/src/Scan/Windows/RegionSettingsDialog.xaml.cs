@@ -10,7 +10,6 @@ using System.Collections.ObjectModel;
 using System.Linq;
 using System.Threading.Tasks;
 using System.Windows;
-using Language = Scan.Settings.InstallSettings;
 
 namespace Scan.Windows
 {

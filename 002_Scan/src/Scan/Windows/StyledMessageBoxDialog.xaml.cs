@@ -56,9 +56,9 @@ namespace Scan.Windows
             }
         }
 
-        public void SetDefaultButton(MessageBoxResult button)
+        public void SetDefaultButton(MessageBoxResult defaultResult)
         {
-            switch (button)
+            switch (defaultResult)
             {
                 case MessageBoxResult.OK:
                     SetDefaultButton(OKButton);
@@ -75,7 +75,7 @@ namespace Scan.Windows
                 case MessageBoxResult.None:
                     break;
                 default:
-                    CtxLog.Log.WriteLine(CtxLog.Log.Level.Error, $"Unknown buttons: {button}");
+                    CtxLog.Log.WriteLine(CtxLog.Log.Level.Error, $"Unknown buttons: {defaultResult}");
                     break;
             }
         }
@@ -101,7 +101,7 @@ namespace Scan.Windows
 
         public MessageBoxResult Result { get; private set; }
 
-        private void TitlePanel_MouseDown(object sender, MouseButtonEventArgs e)
+        private void HeaderPanel_MouseDown(object sender, MouseButtonEventArgs e)
         {
             if (e.ChangedButton == MouseButton.Left)
             {

@@ -205,14 +205,14 @@ namespace Scan.Windows
             this.Owner.Center(this);
 
             this.checkLampLeverPositionsTimer.Interval = TimeSpan.FromMilliseconds(100);
-            this.checkLampLeverPositionsTimer.Tick += async (_, _) => await this.CheckLampLeverPositionsTimer().ConfigureAwait(true);
+            this.checkLampLeverPositionsTimer.Tick += async (_, _) => await this.CheckLampLeverPositions().ConfigureAwait(true);
             this.checkLampLeverPositionsTimer.Start();
-            await this.CheckLampLeverPositionsTimer().ConfigureAwait(true);
+            await this.CheckLampLeverPositions().ConfigureAwait(true);
 
             this.Update();
         }
 
-        private async Task CheckLampLeverPositionsTimer()
+        private async Task CheckLampLeverPositions()
         {
             if (this.state.Scanner.IsDemoScanner)
             {

@@ -206,7 +206,7 @@ namespace Scan.UserControls.SettingPanels
             {
                 bool isCtspScan = (false == State.Data.IsFileOpen());
                 bool isColorManagementOn = (isCtspScan && currentColor.EnableColorManagement);
-                bool isColorProfileAutomatic = (isColorManagementOn && !currentColor.AutoScannerProfile);
+                bool isScannerProfileManual = (isColorManagementOn && !currentColor.AutoScannerProfile);
 
                 ColorManagementTitle.IsEnabled = isCtspScan;
 
@@ -218,7 +218,7 @@ namespace Scan.UserControls.SettingPanels
                 AutoScannerProfileCheckbox.IsEnabled = isColorManagementOn;
 
                 ScannerProfileLabel.IsEnabled = isColorManagementOn;
-                ScannerProfileComboBox.IsEnabled = isColorProfileAutomatic;
+                ScannerProfileComboBox.IsEnabled = isScannerProfileManual;
 
                 ResetScannerProfileButton.IsEnabled = isColorManagementOn && (!currentColor.ScannerProfileEquals(presetColor, State.Settings.Current.Task.ImageType)); // true: Changed, false: Default, Enable Reset
 

@@ -91,7 +91,7 @@ namespace Scan.UserControls.SettingPanels
                     goto case IlluminationMode.A;
             }
 
-            Post3dTextBox.IsEnabled = Post3dCheckBox.IsEnabled;
+            Post3dTextBlock.IsEnabled = Post3dCheckBox.IsEnabled;
         }
 
         private void OnModeSettingChanged()

@@ -244,9 +244,9 @@ public partial class InputSizePanel : UserControl, IUpdatingPanel
 			return;
 		}
 
-		int maxWidth = FullLength;
+		int fullLength = FullLength;
 
-		if (!current.AutoWidth && !current.AutoLength && current.Width.DistanceEquals1200(State.Scanner.MaxWidth) && current.Length.DistanceEquals1200(maxWidth))
+		if (!current.AutoWidth && !current.AutoLength && current.Width.DistanceEquals1200(State.Scanner.MaxWidth) && current.Length.DistanceEquals1200(fullLength))
 		{
 			return;
 		}
@@ -254,7 +254,7 @@ public partial class InputSizePanel : UserControl, IUpdatingPanel
 		current.AutoWidth = false;
 		current.Width = State.Scanner.MaxWidth;
 		current.AutoLength = false;
-		current.Length = maxWidth;
+		current.Length = fullLength;
 		
 		State.Update.SendSettingsUpdated(UpdateType.Setting, "Input");
 	}

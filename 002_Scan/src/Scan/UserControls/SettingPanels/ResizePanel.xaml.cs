@@ -55,10 +55,10 @@ namespace Scan.UserControls.SettingPanels
             AutoWidthCheckBox.IsChecked = State.Settings.Current.Task.Resize.AutoWidth;
             AutoLengthCheckBox.IsChecked = State.Settings.Current.Task.Resize.AutoLength;
 
-            float w = UnitsHelper.ToUnits(State.Settings.Current.Task.Resize.Width, State.Settings.System.Units);
-            WidthTextBox.Text = w.ToString("F2", Culture.UICulture);
-            float l = UnitsHelper.ToUnits(State.Settings.Current.Task.Resize.Length, State.Settings.System.Units);
-            LengthTextBox.Text = l.ToString("F2", Culture.UICulture);
+            float width = UnitsHelper.ToUnits(State.Settings.Current.Task.Resize.Width, State.Settings.System.Units);
+            WidthTextBox.Text = width.ToString("F2", Culture.UICulture);
+            float length = UnitsHelper.ToUnits(State.Settings.Current.Task.Resize.Length, State.Settings.System.Units);
+            LengthTextBox.Text = length.ToString("F2", Culture.UICulture);
 
             UpdateUnit(State.Settings.System.Units);
             UpdateEnabling(State.Settings.Current.Task.Resize, State.Settings.Preset.Task.Resize);

@@ -13,7 +13,7 @@ namespace Scan.UserControls.SettingPanels
     /// </summary>
     public partial class ResolutionPanel : UserControl, IUpdatingPanel
     {
-        private int DefaultManualDpi = 300;
+        private int lastManualDpi = 300;
 
         public ResolutionPanel()
         {
@@ -50,7 +50,7 @@ namespace Scan.UserControls.SettingPanels
             else
             {
                 // Just put in the previous, or default one
-                ManualTextBox.Text = $"{DefaultManualDpi}";
+                ManualTextBox.Text = $"{lastManualDpi}";
             }
             UpdateEnabling(State.Settings.Current.Task.Scan.ManualResolution);
 
@@ -110,11 +110,11 @@ namespace Scan.UserControls.SettingPanels
             {
                 SelectDpi(value);
 
-                DefaultManualDpi = State.Settings.Current.Task.Scan.Resolution;
+                lastManualDpi = State.Settings.Current.Task.Scan.Resolution;
             }
             else
             {
-                ManualTextBox.Text = $"{DefaultManualDpi}";
+                ManualTextBox.Text = $"{lastManualDpi}";
             }
         }
 
@@ -188,7 +188,7 @@ namespace Scan.UserControls.SettingPanels
             {
                 State.Settings.Current.Task.Scan.ManualResolution = isChecked;
 
-                State.Settings.Current.Task.Scan.Resolution = DefaultManualDpi;
+                State.Settings.Current.Task.Scan.Resolution = lastManualDpi;
 
                 State.Update.SendSettingsUpdated(UpdateType.Setting, "ManualResolution");
             }
