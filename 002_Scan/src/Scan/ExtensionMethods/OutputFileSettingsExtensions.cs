@@ -4,11 +4,10 @@ using Scan.DataTypes.Enums;
 using FileFormatType = Scan.DataTypes.Enums.FileFormatType;
 using Scan.Helpers;
 using Scan.Settings;
-using CtxErrors = Ctx.Errors.CtxResult;
 
 namespace Scan.ExtensionMethods;
 
-using CtxLog = CtxLog.Log;
+using CtxLog;
 
 /// <summary>
 /// Class providing extension methods for <see cref="OutputFileSettings"/>
@@ -27,9 +26,9 @@ public static class OutputFileSettingsExtensions
     /// <param name="options">The AutoWriterOptions object to be populated.</param>
     /// <param name="output16Bit">True to output in 16-bit color depth; otherwise, false for 8-bit color depth.</param>
     /// <returns>A <see cref="CtxResult"/> indicating the success of the operation.</returns>
-    public static CtxErrors FillAutoWriterOptions(this OutputFileSettings settings, ImageType imageType, tMetadata metaData, string iccPath, FileInformation currentFile, bool firstSave, ref AutoWriterOptions options, bool output16Bit)
+    public static CtxResult FillAutoWriterOptions(this OutputFileSettings settings, ImageType imageType, tMetadata metaData, string iccPath, FileInformation currentFile, bool firstSave, ref AutoWriterOptions options, bool output16Bit)
     {
-        (string imgPath, CtxErrors error) = FileExistsHelper.DetermineName(settings, currentFile.Path, firstSave);
+        (string imgPath, CtxResult error) = FileExistsHelper.DetermineName(settings, currentFile.Path, firstSave);
         if (!error.IsOK())
             return error;
         
@@ -54,11 +53,11 @@ public static class OutputFileSettingsExtensions
                 // Bmp has no special options.
                 break;
             default:
-                CtxLog.WriteLine(CtxLog.Level.Error, $"Unknown file format: {settings.FileFormat}");
+                Log.WriteLine(Log.Level.Error, $"Unknown file format: {settings.FileFormat}");
                 break;
         }
 
-        return CtxErrors.OK;
+        return CtxResult.OK;
     }
 
     /// <summary>

@@ -4,7 +4,7 @@ using Scan.Properties;
 
 namespace Scan.ExtensionMethods;
 
-using CtxLog = CtxLog.Log;
+using CtxLog;
 
 /// <summary>
 /// Class providing extension methods for <see cref="PathTagType"/>
@@ -40,7 +40,7 @@ public static class PathTagTypeExtensions
             case PathTagType.Machine:          return Resources.PathTagType_Machine;
             case PathTagType.MyPictures:       return Resources.PathTagType_MyPictures;
             default:
-                CtxLog.WriteLine(CtxLog.Level.Error, string.Format(Culture.NeutralCulture, "Invalid tag {0}.", pathTag));
+                Log.WriteLine(Log.Level.Error, string.Format(Culture.NeutralCulture, "Invalid tag {0}.", pathTag));
                 return pathTag.ToString();
         }
     }

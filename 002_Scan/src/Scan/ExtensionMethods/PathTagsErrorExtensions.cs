@@ -4,7 +4,7 @@ using Scan.Properties;
 
 namespace Scan.ExtensionMethods;
 
-using CtxLog = CtxLog.Log;
+using CtxLog;
 
 /// <summary>
 /// Provides extension methods for the <see cref="PathTagsError"/> enum.
@@ -28,7 +28,7 @@ public static class PathTagsErrorExtensions
             case PathTagsError.AutoCountLimitReached: return Resources.PathTagsError_AutoCountLimitReached;
             case PathTagsError.NoAutoCount:           return Resources.PathTagsError_NoAutoCount;
             default:
-                CtxLog.WriteLine(CtxLog.Level.Error, $"Unknown error: {error}");
+                Log.WriteLine(Log.Level.Error, $"Unknown error: {error}");
                 return error.ToString();
         }
     }
