@@ -64,9 +64,9 @@ namespace Scan.ExtensionMethods
 
         private static void ShowMessageBox(this CtxResult ctxResult, string text)
         {
-            var toLog = ctxResult.FormatText(text);
+            var message = ctxResult.FormatText(text);
             var image = ctxResult.Category == CtxErrorCategory.Critical ? MessageBoxImage.Warning : MessageBoxImage.Error;
-            StyledMessageBox.Show(toLog, "", MessageBoxButton.OK, image);
+            StyledMessageBox.Show(message, "", MessageBoxButton.OK, image);
         }
 
         public static string CodeToText(this CtxResult ctxResult)
@@ -93,9 +93,8 @@ namespace Scan.ExtensionMethods
             var errorTextsResult = task.GetErrorText(ctxResult.Code);
 
             ctxResult.WriteLog(errorTextsResult.English);
-            var text = errorTextsResult.Localized;
 
-            return ctxResult.FormatText(text);
+            return ctxResult.FormatText(errorTextsResult.Localized);
         }
     }
 }

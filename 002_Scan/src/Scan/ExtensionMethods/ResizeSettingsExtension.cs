@@ -19,17 +19,17 @@ public static class ResizeSettingsExtension
     {
         if (!settings.AutoWidth && !settings.AutoLength)
         {
-            options.Factor    = (float)Math.Min(settings.Width / input.Width, settings.Length / input.Length);
+            options.Factor    = Math.Min(settings.Width / input.Width, settings.Length / input.Length);
             options.Sampling = ScaleSamplingType.LANCZOS3;
         }
         else if (!settings.AutoLength)
         {
-            options.Factor    = (float)(settings.Length / input.Length);
+            options.Factor    = settings.Length / input.Length;
             options.Sampling = ScaleSamplingType.LANCZOS3;
         }
         else if (!settings.AutoWidth)
         {
-            options.Factor    = (float)(settings.Width / input.Width);
+            options.Factor    = settings.Width / input.Width;
             options.Sampling = ScaleSamplingType.LANCZOS3;
         }
     }

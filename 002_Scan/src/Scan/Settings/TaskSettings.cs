@@ -48,7 +48,7 @@ namespace Scan.Settings
 
         public bool PostScanPresetSettingsEquals(TaskSettings other, bool has16BitInput, bool ignoreOutputFile)
         {
-            bool equals = ImageType == other.ImageType &&
+            return ImageType == other.ImageType &&
                     Levels.PresetEquals(other.Levels, ImageType) &&
                     Color.PresetEquals(other.Color, ImageType) &&
                     SharpenSmoothen.PresetEquals(other.SharpenSmoothen) &&
@@ -56,8 +56,6 @@ namespace Scan.Settings
                     Resize.PresetEquals(other.Resize) &&
                     (ignoreOutputFile || OutputFile.PresetEquals(other.OutputFile, has16BitInput)) &&
                     (Scan.Illumination.Mode != IlluminationMode.TABX || IlluminationEffect.PresetEquals(other.IlluminationEffect));
-
-            return equals;
         }
 
         public bool PresetEquals(TaskSettings other, bool has16BitInput) => Scan.PresetEquals(other.Scan) && PostScanPresetSettingsEquals(other, has16BitInput, false);

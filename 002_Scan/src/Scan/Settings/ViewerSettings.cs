@@ -15,7 +15,7 @@ namespace Scan.Settings
 
         public static ViewerSettings Default => new()
         {
-            Alignment = 0,
+            Alignment = SettingsHelper.AlignmentDefault,
             Crop = RectangleF.Empty,
         };
 
