@@ -4,14 +4,12 @@ namespace GalretiaLog
 {
     public static class Log
     {
-        public enum Level { Err, Warn, Info, Debug }
+        public enum Level { Err, Debug }
 
         public static void WriteLine(Level level, string text) =>
             CtxLog.Log.WriteLine(level switch
             {
                 Level.Err => CtxLog.Log.Level.Error,
-                Level.Warn => CtxLog.Log.Level.Warning,
-                Level.Info => CtxLog.Log.Level.Info,
                 _ => CtxLog.Log.Level.Debug,
             }, text);
     }

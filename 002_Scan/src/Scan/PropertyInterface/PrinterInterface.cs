@@ -231,12 +231,12 @@ namespace Scan.PropertyInterface
             {
                 case UnitType.mm:
                     // Convert the value from inch to mm
-                    width = (float)UnitsHelper.ChangeUnits((float)width, UnitType.inch, UnitType.mm);
+                    width = UnitsHelper.ChangeUnits((float)width, UnitType.inch, UnitType.mm);
                     widthUnitStr = $"{width:F2} {Properties.Resources.UnitType_mm}";
                     break;
                 case UnitType.cm:
                     // Convert the value from inch to cm
-                    width = (float)UnitsHelper.ChangeUnits((float)width, UnitType.inch, UnitType.cm);
+                    width = UnitsHelper.ChangeUnits((float)width, UnitType.inch, UnitType.cm);
                     widthUnitStr = $"{width:F2} {Properties.Resources.UnitType_cm}";
                     break;
                 case UnitType.inch:

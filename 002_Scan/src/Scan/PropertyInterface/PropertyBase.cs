@@ -1,6 +1,6 @@
 namespace Scan.PropertyInterface;
 
-/// <summary>Common ground of the property types; named by the settings.</summary>
+/// <summary>Common ground of the property types.</summary>
 public abstract class PropertyBase
 {
 }

@@ -235,7 +235,7 @@ public class ScannerInterface : IDisposable
             MechanicalType = MechanicalScannerType.TableCCD;
             CenterTablePosition = 0;
             RightTablePosition = 0;
-            MaxExposuresPerLine = 128;
+            MaxExposuresPerLine = SettingsHelper.ExposuresPerLineMax;
             Connection = ConnectionType.Usb3;
         }
         else
@@ -325,8 +325,8 @@ public class ScannerInterface : IDisposable
         {
             return "---";
         }
-        PropertyValueResult<string> macResult = await task.GetPropertyValue<string>("ctxScannerProp_saIpAddress").ConfigureAwait(true);
-        return macResult.Value;
+        PropertyValueResult<string> ipAddressResult = await task.GetPropertyValue<string>("ctxScannerProp_saIpAddress").ConfigureAwait(true);
+        return ipAddressResult.Value;
     }
 
     public async Task<LaserMetaData> GetLaserMetaData()
@@ -371,16 +371,16 @@ public class ScannerInterface : IDisposable
     /// </remarks>
     public async Task<ReadyStatusType> GetReadyStatus(IsReadyOptions options)
     {
-        OriginalStatusType orginalStatus = await GetOriginalStatus().ConfigureAwait(true);
-        if (orginalStatus.IsMoving())
+        OriginalStatusType originalStatus = await GetOriginalStatus().ConfigureAwait(true);
+        if (originalStatus.IsMoving())
         {
             return ReadyStatusType.Moving;
         }
-        else if (orginalStatus.IsReady(options))
+        else if (originalStatus.IsReady(options))
         {
             return ReadyStatusType.Ready;
         }
-        if (IsManualLoadSupported && orginalStatus.IsReady(IsReadyOptions.AllowMoved | IsReadyOptions.AllowUnknown))
+        if (IsManualLoadSupported && originalStatus.IsReady(IsReadyOptions.AllowMoved | IsReadyOptions.AllowUnknown))
         {
             return ReadyStatusType.ReloadNeeded;
         }
@@ -600,8 +600,7 @@ public class ScannerInterface : IDisposable
     public async Task SetSequenceNumber(ushort sequenceNumber)
     {
         Log.WriteLine(Log.Level.Detail, $"sequenceNumber: {sequenceNumber}");
-        int param1 = SequenceNumberHelper.Encode(sequenceNumber);
-        await SendCommand(ScannerCommandType.SaveSequenceNumber, param1).ConfigureAwait(true);
+        await SendCommand(ScannerCommandType.SaveSequenceNumber, SequenceNumberHelper.Encode(sequenceNumber)).ConfigureAwait(true);
     }
 
     //--------------------------------------------------------------------------

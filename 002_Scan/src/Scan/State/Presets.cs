@@ -32,17 +32,15 @@ namespace Scan.State
 
         private static string LookupPresetName(string name)
         {
-            string returnString = name;
-
             try
             {
-                return Properties.Resources.ResourceManager.GetString(name, TELSALIA.Logic.OS.Culture.UICulture) ?? returnString;
+                return Properties.Resources.ResourceManager.GetString(name, TELSALIA.Logic.OS.Culture.UICulture) ?? name;
             }
             catch (Exception ex)
             {
                 CtxLog.Log.WriteLine(CtxLog.Log.Level.Warning, "Unable to lookup: " + (name ?? ("null")));
                 CtxLog.Log.LogException(ex);
-                return returnString;
+                return name;
             }
         }
 
@@ -52,8 +50,7 @@ namespace Scan.State
             foreach (var file in Directory.GetFiles(path, "*.xml"))
             {
                 FixPreset(file);
-                var x = TaskSettings.Deserialize(file);
-                ret.Add(x);
+                ret.Add(TaskSettings.Deserialize(file));
             }
             return ret;
         }

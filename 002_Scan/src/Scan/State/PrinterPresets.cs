@@ -21,12 +21,10 @@ namespace Scan.State
         public XmlProfilePrinter? GetBestMatch(string printer)
         {
             // Find all matches and return the one with longest name.
-            var ret = Presets.Value.Select(x => new { Name = Path.GetFileNameWithoutExtension(x.FileName), Value = x })
+            return Presets.Value.Select(x => new { Name = Path.GetFileNameWithoutExtension(x.FileName), Value = x })
                 .Where(x => printer.Contains(x.Name, StringComparison.OrdinalIgnoreCase))
                 .OrderBy(x => x.Name.Length)
                 .LastOrDefault()?.Value;
-
-            return ret;
         }
 
         private List<XmlProfilePrinter> InitPresets()

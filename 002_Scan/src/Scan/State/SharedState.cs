@@ -137,11 +137,11 @@ namespace Scan.State
             await Printer.UpdateIfNecessary().ConfigureAwait(true);
 
             var printers = Printer.Printers ?? EnumerationResult<string>.Empty;
-            var driver = Printer.DriverNames ?? EnumerationResult<string>.Empty;
+            var drivers = Printer.DriverNames ?? EnumerationResult<string>.Empty;
             int index = printers.Hardcoded.IndexOf(Settings.Printer.Name);
             if (index >= 0)
             {
-                await PrinterHelper.SelectPrinter(printers.Hardcoded[index], driver.Hardcoded[index], this, GuiContext).ConfigureAwait(true);
+                await PrinterHelper.SelectPrinter(printers.Hardcoded[index], drivers.Hardcoded[index], this, GuiContext).ConfigureAwait(true);
                 await Printer.UpdateBidirInfo().ConfigureAwait(true);
             }
         }

@@ -1,11 +1,11 @@
 namespace Scan.PropertyInterface.ResultTypes;
 
-/// <summary>Printer property helpers; named by the settings.</summary>
+/// <summary>Printer property helpers.</summary>
 public static class PrinterPropertyUtility
 {
 }
 
-/// <summary>Mode of an available-mode key; named by the settings.</summary>
+/// <summary>Mode of an available-mode key.</summary>
 public enum Mode
 {
 }
