@@ -94,9 +94,7 @@ public static class CLCHelper
 
         Log.WriteLine(Log.Level.Verbose, $"to: {destFile}");
 
-        var success = FileUtility.MoveFile(sourceFile, destFile, true);
-
-        return success;
+        return FileUtility.MoveFile(sourceFile, destFile, true);
     }
 
     private static string GetMediaName(PrinterSettings settings)

@@ -48,9 +48,9 @@ public static class CommandLineArgumentsHelper
                 continue;
             }
 
-            var arg2 = arg[1..].ToLower(Culture.NeutralCulture);
+            var option = arg[1..].ToLower(Culture.NeutralCulture);
 
-            switch (arg2)
+            switch (option)
             {
                 case "demo":
                 case "d":

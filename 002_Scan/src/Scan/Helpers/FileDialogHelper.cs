@@ -104,7 +104,7 @@ public static class FileDialogHelper
         {
             using var _ = SubDialogManager.CreateFileDialogManager(owner);
 
-            OpenFileDialog loadSettingsFileDialog = new()
+            OpenFileDialog openFileDialog = new()
             {
                 AddExtension = true,
                 Filter = filter,
@@ -113,7 +113,7 @@ public static class FileDialogHelper
                 InitialDirectory = initialDirectory
             };
 
-            return loadSettingsFileDialog.ShowDialog(owner) == true ? loadSettingsFileDialog.FileName : null;
+            return openFileDialog.ShowDialog(owner) == true ? openFileDialog.FileName : null;
         });
     }
 
@@ -126,7 +126,7 @@ public static class FileDialogHelper
         {
             using var _ = SubDialogManager.CreateFileDialogManager(owner);
 
-            SaveFileDialog saveSettingsFileDialog = new()
+            SaveFileDialog saveFileDialog = new()
             {
                 AddExtension = true,
                 Filter = filter,
@@ -136,7 +136,7 @@ public static class FileDialogHelper
                 OverwritePrompt = true
             }; 
 
-            return saveSettingsFileDialog.ShowDialog(owner) == true ? saveSettingsFileDialog.FileName : null;
+            return saveFileDialog.ShowDialog(owner) == true ? saveFileDialog.FileName : null;
         });
     }
 }

@@ -63,14 +63,13 @@ public static class FileExistsHelper
 
         path = Path.Combine(Path.GetDirectoryName(path) ?? "", $"{Path.GetFileNameWithoutExtension(path) ?? ""} {token}{Path.GetExtension(path) ?? ""}");
 
-        int n = numericalSuffix.Length;
-        string key = $"D{n}";
+        string format = $"D{numericalSuffix.Length}";
 
         int index = numericalSuffix.ParseInt().Default(1);
 
         for (; ; index++)
         {
-            string formatted = index.ToString(key, Culture.NeutralCulture);
+            string formatted = index.ToString(format, Culture.NeutralCulture);
             string suggestion = path.Replace(token, formatted, StringComparison.OrdinalIgnoreCase);
             if (!File.Exists(suggestion)) return suggestion;
         }

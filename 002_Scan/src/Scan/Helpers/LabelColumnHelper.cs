@@ -21,9 +21,9 @@ public static class LabelColumnHelper
 
     private static IEnumerable<TextBlock> GetSettingLabels(DependencyObject parent)
     {
-        foreach (DependencyObject child in parent.DescendantsOf<TextBlock>())
+        foreach (TextBlock label in parent.DescendantsOf<TextBlock>())
 
-            if (child is TextBlock span && span.Style == ResourceHelper.SettingLabelTextBlockStyle)
-                yield return span;
+            if (label.Style == ResourceHelper.SettingLabelTextBlockStyle)
+                yield return label;
     }
 }

@@ -64,7 +64,7 @@ namespace Scan.Helpers
             using var _ = new RegionDisable(owner, true);
 
             var owningWindow = new WindowInteropHelper(owner).Handle;
-            var arguments = $"-o:{owningWindow.ToInt64()} -l:{language.IsoName()} -log:\"{PathHelper.LanguageSwitcherLogFile()}\" \"{PathHelper.ProgramPath()}\" \"{PathHelper.CalibrationPath(DataTypes.Enums.PathType.Predefined)}\" \"{((VelnoTiaProduct)VelnoTiaModule.WideSystem).Path}\"";
+            var arguments = $"-o:{owningWindow.ToInt64()} -l:{language.IsoName()} -log:\"{PathHelper.LanguageSwitcherLogFile()}\" \"{PathHelper.ProgramPath()}\" \"{PathHelper.CalibrationPath(DataTypes.Enums.PathType.Predefined)}\" \"{VelnoTiaModule.WideSystem.Path}\"";
 
             await ProcessHelper.Run(PathHelper.LanguageSwitcherExe(), arguments, ProcessWindowStyle.Normal, true, true);    
         }

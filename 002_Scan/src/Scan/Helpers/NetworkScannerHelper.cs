@@ -191,7 +191,7 @@ namespace Scan.Helpers
 
         private static NetworkScannerInfo ParseResponse(string[] response)
         {
-            var info = new NetworkScannerInfo()
+            return new NetworkScannerInfo()
             {
                 IPAddress = response[1],
                 Model = response[2],
@@ -200,8 +200,6 @@ namespace Scan.Helpers
                 Name = response[5],
                 Serial = response[6],
             };
-
-            return info;
         }
 
         private static bool IsSupportedScanner(NetworkScannerInfo info)

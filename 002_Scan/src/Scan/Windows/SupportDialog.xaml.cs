@@ -31,7 +31,7 @@ public partial class SupportDialog
             Settings.InstallSettings.Version +
             " (build " + Settings.InstallSettings.Build + ")";
 
-        var installedDrivers = (VelnoTia.VelnoTiaProduct)VelnoTia.VelnoTiaModule.WideSystem;
+        var installedDrivers = VelnoTia.VelnoTiaModule.WideSystem;
         DriverTextBlock.Text = installedDrivers.Version +
             " (build " + installedDrivers.InstallBuild + ")";
 
