@@ -63,18 +63,18 @@ namespace TELSALIA.Logic.IO.FileSystem
 				return [text];
 			}
 
-			var match1 = counters[0];
-			if (text.IndexOfAny(['/', '\\'], match1.Index) >= 0)
+			var counter = counters[0];
+			if (text.IndexOfAny(['/', '\\'], counter.Index) >= 0)
 				throw new PathTagsException(PathTagsError.AutoCountInDirectory);
 
-			var digits = match1.Groups[1].Value;
+			var digits = counter.Groups[1].Value;
 			var max = (long)Math.Pow(10, digits.Length) - 1;
 			var list = new List<string>();
 			for (var index = long.Parse(digits, CultureInfo.InvariantCulture); list.Count < count; index++)
 			{
 				if (index > max)
 					throw new PathTagsException(PathTagsError.AutoCountLimitReached);
-				var path = text.Remove(match1.Index, match1.Length).Insert(match1.Index, index.ToString("D" + digits.Length, CultureInfo.InvariantCulture));
+				var path = text.Remove(counter.Index, counter.Length).Insert(counter.Index, index.ToString("D" + digits.Length, CultureInfo.InvariantCulture));
 				if (!File.Exists(path))
 					list.Add(path);
 			}
